@@ -1,0 +1,4 @@
+public class GalleryMultiViewPanel : BasicCanvasFader
+{
+    public GalleryModel model;
+}

@@ -1,0 +1,7 @@
+public class LevelConfig {
+
+    public int goal;
+    public int boardWidth;
+    public int boardHeight;
+    public int maxPieceIndex;
+}
