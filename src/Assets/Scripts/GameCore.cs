@@ -4,7 +4,6 @@ using System.Collections;
 using System.IO;
 using UnityEngine.SceneManagement;
 using GameAnalyticsSDK;
-using SimpleJSON;
 using UnityEngine.Networking;
 
 public class GameCore : MonoBehaviour {
@@ -119,6 +118,11 @@ public class GameCore : MonoBehaviour {
 	public const int SOUND_TREASURE2		= 21;
 	public const int SOUND_TREASURE3		= 22;
 	public const int SOUND_LONG_WOOSH		= 23;
+
+	public static class GameState {
+		public const int GameActive = GameSettings.GAME_STATE_PLAYING_ENGINE;
+		public const int Tutorial = GameSettings.GAME_STATE_PLAYING_TUTORIAL;
+	}
 
 	private bool freeLevelGiven;
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GameAnalyticsSDK;
 using UnityEngine.SceneManagement;
-using UnityStandardAssets.ImageEffects;
-using UnityEngine.Advertisements;
 using Assets.SimpleAndroidNotifications;
 using TMPro;
 

@@ -21,7 +21,7 @@ public class ClassicModeModel : MonoBehaviour {
 	public ClassicPausePanel goPausePanel;
 	public ClassicModeLevelDetail goDetailPanel;
 
-	public ReviewRequestPanel goReviewRequestPanel;
+	public ClassicModeReviewRequestPanel goReviewRequestPanel;
 
 	public GameObject goBannerPanel;
 	public GameObject panelModeSelection;
@@ -619,8 +619,8 @@ public class ClassicModeModel : MonoBehaviour {
 
 				int index = 0;
 				foreach(GameObject tempclassicLevelHolder in gameCore.gameConfig.classicLevelHolders){
-					if(index == 0 && tempclassicLevelHolder.GetComponent<GameMenuLevelHolder> ().levelModel.masteries [0].completed == false) {
-						index = tempclassicLevelHolder.GetComponent<GameMenuLevelHolder> ().levelModel.levelIndex;
+					if(index == 0 && tempclassicLevelHolder.GetComponent<ClassicModeLevelHolder> ().levelModel.masteries [0].completed == false) {
+						index = tempclassicLevelHolder.GetComponent<ClassicModeLevelHolder> ().levelModel.levelIndex;
 					}
 				}
 

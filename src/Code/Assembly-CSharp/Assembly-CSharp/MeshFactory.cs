@@ -101,7 +101,7 @@ public partial class MeshFactory
             }
             else
             {
-                extendedBoundary[i / 2 - 1] = vector2;
+                extendedBoundary[i / 2 - 1] = new Vector2(point2.x / scale.x, point2.y / scale.y);
             }
         }
 
