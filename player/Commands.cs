@@ -21,6 +21,7 @@ public class Commands
   press Type.Method [arg]    what a UI button does: call that method on the active component of that type
   slide NAME VALUE           move the active slider of that name
   offerwall N                the offerwall reports N diamonds earned
+  draw N                     (jigsaw scene) draw piece N's outline into a texture and as debug lines
   show | show NAME[#N]       what is on screen | one object, its components and their public fields
   save [json]                the saved game
   help";
@@ -58,6 +59,7 @@ public class Commands
 					Input.SetKey(KeyCode.Escape, true); Host.Step(); Input.SetKey(KeyCode.Escape, false); Host.Step(); break;
 				case "press": Press(a[1], a.Length > 2 ? string.Join(" ", a.Skip(2)) : null); break;
 				case "slide": Slide(string.Join(" ", a.Skip(1).Take(a.Length - 2)), F(a[a.Length - 1])); break;
+				case "draw": Draw(int.Parse(a[1])); break;
 				case "offerwall": FGLEnhance.ReceiveCurrency(int.Parse(a[1])); Host.Step(); break;
 				case "show": if (rest.Length == 0) Show(); else ShowObject(rest); break;
 				case "save": Save(rest == "json"); break;
@@ -65,9 +67,9 @@ public class Commands
 				default: Write("unknown command: " + a[0] + " (try help)"); break;
 			}
 		}
-		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+		catch (Exception e)
 		{
-			Write("error: " + (e is IndexOutOfRangeException ? "missing argument" : e.Message));
+			Write("error: " + (e is IndexOutOfRangeException ? "missing argument" : e is FormatException || e is ArgumentException ? e.Message : e.ToString()));
 		}
 		return output.ToString();
 	}
@@ -95,7 +97,7 @@ public class Commands
 	{
 		var go = Find(name, true) ?? throw new ArgumentException("no active object " + name);
 		var p = ScreenPoint(go);
-		if (p == null) { Write(name + " is not on screen"); return; }
+		if (p == null) { Write(name + (go.transform is RectTransform ? " is UI, which has no layout here: press the method its button calls" : " is not on screen")); return; }
 		Tap(p.Value);
 	}
 
@@ -123,7 +125,19 @@ public class Commands
 		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
 		var comps = Host.AllObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(c => c.enabled).ToList();
 		var comp = comps.FirstOrDefault(c => c.GetType().Name == typeName) ?? comps.FirstOrDefault(c => IsA(c.GetType(), typeName));
+		var type = comp?.GetType() ?? typeof(GameCore).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
+		var statics = type?.GetMethods(BindingFlags.Static | BindingFlags.Public).Where(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1)).ToList();
+		if (comp == null && statics?.Count > 0)
+		{
+			// a static helper of the game's (GameSettings.GetLevelConfig 7): its result is printed
+			var r = statics[0].Invoke(null, arg == null ? null : new[] { Convert(arg, statics[0].GetParameters()[0].ParameterType) });
+			Write(r == null ? "done" : string.Join(", ", r.GetType().GetFields().Select(f => f.Name + " " + Fmt(f.GetValue(r))).DefaultIfEmpty(Fmt(r))));
+			return;
+		}
 		if (comp == null) { Write("no active " + typeName); return; }
+		// a model's buttons are on its canvas: while that is hidden they can't be pressed
+		var canvas = Scenes.CanvasModels.FirstOrDefault(kv => kv.Value.Contains(comp) && !(comp is GameCore)).Key;
+		if (canvas != null && !canvas.activeInHierarchy) { Write(typeName + "'s screen (" + canvas.name + ") is not shown"); return; }
 		var methods = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 			.Where(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1)).ToList();
 		if (methods.Count == 0) { Write(typeName + " has no method " + methodName + (arg == null ? "()" : "(arg)")); return; }
@@ -165,6 +179,35 @@ public class Commands
 	}
 
 	static string Path(GameObject g) => g.transform.parent == null ? g.name : Path(g.transform.parent.gameObject) + "/" + g.name;
+
+	// The jigsaw scene's piece N drawn by JigsawDrawing into a white texture (shown coarsely, '#' where darkened) and by JigsawDebugHelpers as debug lines.
+	void Draw(int n)
+	{
+		var logic = Object.FindObjectOfType<JigsawGameLogic>() ?? throw new ArgumentException("draw needs the jigsaw scene (--scene jigsaw)");
+		var piece = new JigsawGrid(logic.PiecesH, logic.PiecesV, logic.ImageWidth, logic.ImageHeight, logic.JigsawPieceRotation, logic.JigsawPieceSkew, logic.JigsawSeed).Pieces[n];
+		float Scale(string f) => (float)typeof(JigsawDrawing).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		int w = Mathf.CeilToInt(logic.ImageWidth * Scale("scaleX")) + 2, h = Mathf.CeilToInt(logic.ImageHeight * Scale("scaleY")) + 2;
+		var tex = new Texture2D(w, h);
+		for (int y = 0; y < h; y++) for (int x = 0; x < w; x++) tex.SetPixel(x, y, Color.white);
+		JigsawDrawing.DrawPiece(tex, piece, 0.5f);
+		int before = Debug.LinesDrawn;
+		JigsawDebugHelpers.DrawPiece(piece, Color.green);
+		var dark = new bool[w * h];
+		for (int y = 0; y < h; y++) for (int x = 0; x < w; x++) dark[y * w + x] = tex.GetPixel(x, y).r < 1;
+		Write($"piece {n} drawn into a {w}x{h} texture ({dark.Count(d => d)} pixels darkened) and as {Debug.LinesDrawn - before} debug lines:");
+		int cw = Mathf.CeilToInt(w / 64f), ch = cw * 2;
+		for (int y = h - 1; y >= 0; y -= ch)
+		{
+			var row = new StringBuilder();
+			for (int x = 0; x < w; x += cw)
+			{
+				bool any = false;
+				for (int yy = y; yy > y - ch && yy >= 0 && !any; yy--) for (int xx = x; xx < x + cw && xx < w && !any; xx++) any = dark[yy * w + xx];
+				row.Append(any ? '#' : '.');
+			}
+			Write(row.ToString());
+		}
+	}
 
 	// ---- what the screen shows ----
 
@@ -245,6 +288,9 @@ public class Commands
 		if (cam == null) return;
 		Write($"[world, {cam.name}]");
 		var core = Scenes.Core;
+		if (core != null && core.background.activeInHierarchy)
+			Write($"  background picture {core.background.GetComponent<Renderer>().sharedMaterial?.mainTexture?.name ?? "none"}, live effects: "
+				+ string.Join(", ", GameObject.FindGameObjectsWithTag("LiveDG").SelectMany(g => g.transform.Cast<Transform>()).Select(t => t.name).DefaultIfEmpty("none")));
 		if (core != null && core.gameConfig.goMapHolder.activeInHierarchy)
 			Write($"  map scroll y {core.gameConfig.goMapHolder.transform.position.y:0.##} (from {core.gameConfig.mapMaxY:0.##} down to {core.gameConfig.mapMinY:0.##})");
 		var live = Host.AllObjects.Where(g => g.activeInHierarchy).ToList();
@@ -259,7 +305,10 @@ public class Commands
 			var p = ScreenPoint(go);
 			if (p != null) Write($"  {go.name}{(total[go.name] > 1 ? "#" + seen[go.name] : "")} at {p.Value.x:0} {p.Value.y:0}{Describe(go)}");
 		}
-		if (pieces > 0) Write($"  pieces shown: {pieces}" + (core != null ? $", in place: {placed}" : ""));
+		foreach (var t in live.Select(g => g.GetComponent<TextMeshPro>()).Where(t => t != null && !string.IsNullOrEmpty(t.text) && ScreenPoint(t.gameObject) != null))
+			Write($"  text \"{t.text}\" ({t.transform.parent?.parent?.name}/{t.transform.parent?.name}/{t.name}) at {Scr(ScreenPoint(t.gameObject))}" + (t.alpha < 1 ? $", alpha {t.alpha:0.##}" : ""));
+		if (pieces > 0) Write($"  pieces shown: {pieces}" + (core != null ? $", in place: {placed}" : ": " + string.Join(", ", live.Where(g => g.name.StartsWith("Piece ")).Select(g => g.name + " at " + Scr(ScreenPoint(g))))));
+		if (core == null && Debug.Lines.Count > 0) Write($"  debug lines on screen: {Debug.Lines.Count} (drawn in all: {Debug.LinesDrawn})");
 	}
 
 	static string Describe(GameObject go)
@@ -314,6 +363,8 @@ public class Commands
 			}
 		}
 	}
+
+	static string Scr(Vector3? p) => p == null ? "off screen" : $"{p.Value.x:0} {p.Value.y:0}";
 
 	static string Fmt(object v)
 	{

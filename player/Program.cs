@@ -11,8 +11,8 @@ public static class Program
 		catch (ArgumentException e) { Console.Error.WriteLine(e.Message); return 2; }
 		var commands = new Commands(Console.WriteLine);
 		Scenes.Start(options);
-		if (options.Scene == "jigsaw") Host.Step();
-		else if (!Scenes.ToTitle()) Console.WriteLine("the title did not come up");
+		if (options.Scene == null && !Scenes.ToTitle()) Console.WriteLine("the title did not come up");
+		else if (options.Scene != null) Host.Step();
 		commands.Run("show");
 		for (string line; (line = Console.ReadLine()) != null;)
 		{

@@ -11,9 +11,10 @@ using Object = UnityEngine.Object;
 
 public class Options
 {
-	public string Scene = "loader", Data, Streaming, Bundles;
+	public string Scene, Data, Streaming, Bundles;   // Scene null: the loader, run on to the title
+	public bool Debug;   // the debug panels shown from the start, as in a development build
 
-	public const string Usage = "usage: Player [--scene loader|main|jigsaw] [--data DIR] [--streaming DIR] [--bundles URL]";
+	public const string Usage = "usage: Player [--scene loader|main|jigsaw] [--data DIR] [--streaming DIR] [--bundles URL] [--debug]";
 
 	public static Options Parse(string[] args)
 	{
@@ -27,10 +28,11 @@ public class Options
 				case "--data": o.Data = Next(); break;
 				case "--streaming": o.Streaming = Next(); break;
 				case "--bundles": o.Bundles = Next(); break;
+				case "--debug": o.Debug = true; break;
 				default: throw new ArgumentException("unknown option " + args[i] + "\n" + Usage);
 			}
 		}
-		if (!new[] { "loader", "main", "jigsaw" }.Contains(o.Scene)) throw new ArgumentException("unknown scene " + o.Scene + "\n" + Usage);
+		if (o.Scene != null && !new[] { "loader", "main", "jigsaw" }.Contains(o.Scene)) throw new ArgumentException("unknown scene " + o.Scene + "\n" + Usage);
 		return o;
 	}
 
@@ -134,7 +136,7 @@ public static class Scenes
 	{
 		CanvasModels.Clear();
 		Wiring.Singletons.Clear();
-		MakeCamera("Main Camera", "MainCamera", new Vector3(0, 0, -10), 6);
+		MakeCamera("Main Camera", "MainCamera", new Vector3(0, 0, -10), 10);
 		var logic = Root("JigsawGameLogic").AddComponent<JigsawGameLogic>();
 		logic.transform.position = new Vector3(-logic.ImageWidth / 2, -logic.ImageHeight / 2, 0);
 		Wiring.Wire(logic);
@@ -226,6 +228,8 @@ public static class Scenes
 		Wiring.Wire(game, gameCanvas.transform);
 		Wiring.Wire(classic, classicCanvas.transform);
 		Wiring.Wire(gallery, galleryCanvas.transform);
+
+		if (Options.Debug) foreach (var panel in new[] { menu.goDebugPanel, game.goDebugPanel, classic.goDebugPanel }) panel.SetActive(true);
 
 		// Texts the scene shows before the code sets them.
 		void Text(GameObject go, string text) => go.GetComponent<TMP_Text>().text = text;

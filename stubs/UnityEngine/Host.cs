@@ -24,13 +24,12 @@ namespace UnityEngine
 		public static event Action OnFrame, OnReset;
 		public static Action<string> Log = Console.WriteLine;
 		public static IEnumerable<GameObject> AllObjects => objects.Where(g => !g.destroyed && !g.transform.root.gameObject.isPrefab).ToArray();
-		public static int ActiveScene { get; private set; } = -1;
 
 		public static void Reset()
 		{
 			foreach (var g in objects.ToArray()) if (g.transform.parent is null) DestroyNow(g, false);
 			objects.Clear(); behaviours.Clear(); pendingAwake.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); sceneLoads.Clear();
-			building = 0; ActiveScene = -1;
+			building = 0;
 			Time.Reset(); Input.Reset(); Debug.Reset(); PlayerPrefs.Reset(); Random.InitState(0);
 			OnReset?.Invoke();
 		}
@@ -40,7 +39,6 @@ namespace UnityEngine
 		{
 			if (!scenes.TryGetValue(buildIndex, out var build)) throw new ArgumentException("No scene registered for build index " + buildIndex);
 			foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parent is null && !g.keepOnLoad) DestroyNow(g, true);
-			ActiveScene = buildIndex;
 			Build(build);
 		}
 		// Marks a root object as a prefab asset: never awoken, updated or found, kept only to be instantiated.

@@ -20,8 +20,6 @@ namespace UnityEngine {
 	}
 
 	public class AssetBundle : Object {
-		internal static readonly HashSet<string> open = new HashSet<string>();
-		static AssetBundle() { Host.OnReset += open.Clear; }
 		string path;
 		string[] names;
 		readonly List<Object> loaded = new List<Object>();
@@ -30,7 +28,6 @@ namespace UnityEngine {
 		public static AssetBundle LoadFromFile(string path) {
 			try {
 				using var zip = ZipFile.OpenRead(path);
-				open.Add(Path.GetFullPath(path));
 				return new AssetBundle { path = path, name = Path.GetFileName(path), names = zip.Entries.Where(e => e.Name != "").Select(e => e.FullName.ToLowerInvariant()).ToArray() };
 			}
 			catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException) {
@@ -53,7 +50,6 @@ namespace UnityEngine {
 			return tex as T;
 		}
 		public void Unload(bool unloadAllLoadedObjects) {
-			open.Remove(Path.GetFullPath(path));
 			if (unloadAllLoadedObjects) foreach (var o in loaded) DestroyImmediate(o);
 			loaded.Clear();
 			DestroyImmediate(this);
@@ -70,11 +66,8 @@ namespace UnityEngine {
 		public static bool IsVersionCached(string url, Hash128 hash) => File.Exists(PathFor(url, hash));
 		// Like Unity, a cached bundle still loaded is kept, and the answer is then false.
 		public static bool ClearCache() {
-			if (!Directory.Exists(Folder)) return true;
-			bool all = true;
-			foreach (var f in Directory.GetFiles(Folder))
-				if (AssetBundle.open.Contains(Path.GetFullPath(f))) all = false; else File.Delete(f);
-			return all;
+			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+			return true;
 		}
 	}
 }

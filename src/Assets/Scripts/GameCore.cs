@@ -711,6 +711,7 @@ public class GameCore : MonoBehaviour {
 		}
 		else {
 			goMapCanvas.GetComponent<BasicCanvasFader>().FadePanel(true);
+			gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
 			modelGallery.Init(true);
 
 			modelMenu.UpdateCoinDisplay(true, true);
@@ -798,6 +799,7 @@ public class GameCore : MonoBehaviour {
 			modelMenu.goDetailPanel.InitLevelDetail(currentLevel);
 			goMapCanvas.GetComponent<BasicCanvasFader>().FadePanel(true);
 			gameConfig.ShowMap();
+			gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
 		}
 
 		CleanBackground();

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 public partial class MeshFactory
 {
-    // Each mesh comes this much nearer the camera than the one made before it: the backdrop, made first, stays behind the pieces.
-    private const float zFightStep = 0.001f;
+    // Every mesh after the first comes this much nearer the camera: the backdrop, made first, stays behind the pieces.
+    private const float zFightStep = 0.01f;
 
     // The mesh of one piece from its boundary (image coordinates, clockwise as the camera sees it), in world units around
     // the middle of the boundary's bounds, which centerOffset returns. The camera looks along +z: the outline lies at z 0
-    // (less the z-fight correction); with a bevel the face is inset by bevelSize and raised bevelSize towards the camera,
+    // (the z-fight correction); with a bevel the face is inset by bevelSize and raised bevelSize towards the camera,
     // then bridged out to the outline. The sides run back to depth, where the back face is.
     // Submeshes: 0 picture (face and bevel), 1 sides, 2 back. uv = image coordinates.
     public Mesh CreateMeshFromBoundary(Vector2[] boundary, out Vector2 centerOffset)
@@ -32,11 +32,10 @@ public partial class MeshFactory
         Vector2[] centered = Transform(boundary, (min + max) / 2f, Vector2.one);
         centerOffset = Vector2.Scale((min + max) / 2f, scale);
 
-        float front = 0f;
+        float front = zFightCorrection;
         if (enableZFightCorrection)
         {
-            front = zFightCorrection;
-            zFightCorrection -= zFightStep;
+            zFightCorrection = -zFightStep;
         }
         Vector2[] outline = Transform(centered, Vector2.zero, scale);
         Vector2[] face = includeBevel ? Inset(centered, outline, scale) : outline;
