@@ -7,8 +7,8 @@ public partial class MeshFactory
     private const float zFightStep = 0.01f;
 
     // The mesh of one piece from its boundary (image coordinates, clockwise as the camera sees it), in world units around
-    // the middle of the boundary's bounds, which centerOffset returns. The camera looks along +z: the outline lies at z 0
-    // (the z-fight correction); with a bevel the face is inset by bevelSize and raised bevelSize towards the camera,
+    // the middle of the boundary's bounds, which centerOffset returns. The camera looks along +z: the outline lies at z 0 for the first
+    // mesh and zFightStep nearer for the rest (the z-fight correction); with a bevel the face is inset by bevelSize and raised bevelSize towards the camera,
     // then bridged out to the outline. The sides run back to depth, where the back face is.
     // Submeshes: 0 picture (face and bevel), 1 sides, 2 back. uv = image coordinates.
     public Mesh CreateMeshFromBoundary(Vector2[] boundary, out Vector2 centerOffset)
@@ -80,9 +80,9 @@ public partial class MeshFactory
         for (int i = 0; i < n; i++)
         {
             // Nearly parallel sides leave ExpandBoundary's intersection unreliable: past a miter limit, use the sides' mean normal.
-            Vector2 a = outline[i] - outline[(i + n - 1) % n], b = outline[(i + 1) % n] - outline[i];
             if ((face[i] - outline[i]).magnitude > 2f * bevelSize)
             {
+                Vector2 a = outline[i] - outline[(i + n - 1) % n], b = outline[(i + 1) % n] - outline[i];
                 face[i] = outline[i] + (new Vector2(a.y, -a.x).normalized + new Vector2(b.y, -b.x).normalized).normalized * bevelSize;
             }
         }
