@@ -6,11 +6,11 @@ public partial class MeshFactory
     // Every mesh after the first comes this much nearer the camera: the backdrop, made first, stays behind the pieces.
     private const float zFightStep = 0.01f;
 
-    // The mesh of one piece from its boundary (image coordinates, clockwise as the camera sees it), in world units around
-    // the middle of the boundary's bounds, which centerOffset returns. The camera looks along +z: the outline lies at z 0 for the first
-    // mesh and zFightStep nearer for the rest (the z-fight correction); with a bevel the face is inset by bevelSize and raised bevelSize towards the camera,
-    // then bridged out to the outline. The sides run back to depth, where the back face is.
-    // Submeshes: 0 picture (face and bevel), 1 sides, 2 back. uv = image coordinates.
+    // The mesh of one piece from its boundary (image coordinates, clockwise as the camera sees it), in world units
+    // around the middle of the boundary's bounds, which centerOffset returns. The camera looks along +z: the outline
+    // lies at z 0 for the first mesh and zFightStep nearer for the rest (the z-fight correction); with a bevel the face
+    // is inset by bevelSize, raised bevelSize towards the camera and bridged out to the outline. The sides run back to
+    // depth, where the back face is. Submeshes: 0 picture (face and bevel), 1 sides, 2 back. uv = image coordinates.
     public Mesh CreateMeshFromBoundary(Vector2[] boundary, out Vector2 centerOffset)
     {
         Vector2 scale = new Vector2(imageWidth, imageHeight);
