@@ -486,7 +486,7 @@ public class GameCore : MonoBehaviour {
 				case 19: // CLASSIC_STEP_FIRST
 				case 20: // CLASSIC_STEP_SECOND
 				case 21: // CLASSIC_STEP_THIRD
-					BackToTitleScreen(false);
+					modelClassicMode.ClickBackToMenu();
 					gameState = 10;
 					break;
 				default: // TITLE, nothing to handle
@@ -543,11 +543,11 @@ public class GameCore : MonoBehaviour {
 		goMapCanvas.GetComponent<BasicCanvasFader>().FadePanel(true);
 		gameConfig.ShowMap();
 
+		gameState = 2;
+
 		if (GamePersistence.current.lastDailyReward < Int32.Parse(DateTime.Now.ToString("yyyyMMdd"))) {
 			modelMenu.ShowDailyChest();
 		}
-
-		gameState = 2;
 
 		CleanBackground();
 	}

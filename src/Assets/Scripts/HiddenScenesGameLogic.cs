@@ -218,6 +218,7 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 
 	void FinishSetup () {
 		InitializeLayout ();
+		UpdateHintsRemainingDisplay ();
 		CreatePieces ();
 
 		buttonPlay.GetComponent<Button> ().interactable = true;
@@ -520,7 +521,7 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 			if (matches.Count >= 3) {
 				AddGameText (GameTextType.Fast, 0);
 				gameCore.PlaySound (SoundsScenes.FX_SUCCESSBONUS);
-				score += Mathf.CeilToInt((200f * GameSettings.MASTERY_MULTIPLIERS[currentMastery]));
+				score += Mathf.RoundToInt((200f * GameSettings.MASTERY_MULTIPLIERS[currentMastery]));
 				matches.Clear ();
 			}
 
@@ -528,7 +529,7 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 			matchesInARow++;
 
 			if (matchesInARow >= 4) {
-				score += Mathf.CeilToInt ((matchesInARow * 100) * GameSettings.MASTERY_MULTIPLIERS [currentMastery]);
+				score += Mathf.RoundToInt ((matchesInARow * 100) * GameSettings.MASTERY_MULTIPLIERS [currentMastery]);
 				AddGameText (GameTextType.Streak, matchesInARow);
 				gameCore.PlaySound (SoundsScenes.FX_SUCCESSBONUS);
 			}

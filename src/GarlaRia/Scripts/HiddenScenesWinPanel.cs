@@ -62,7 +62,7 @@ public class HiddenScenesWinPanel : BasicCanvasFader
 		goDoubleVideoValue.GetComponent<TextMeshProUGUI>().SetText("TBD");
 		goTotalValue.GetComponent<TextMeshProUGUI>().SetText((originalScore * GameSettings.MASTERY_MULTIPLIERS[model.currentMastery]).ToString("n0"));
 
-		model.score = Mathf.CeilToInt(originalScore * GameSettings.MASTERY_MULTIPLIERS[model.currentMastery]);
+		model.score = Mathf.RoundToInt(originalScore * GameSettings.MASTERY_MULTIPLIERS[model.currentMastery]);
 
 		
 
@@ -256,7 +256,7 @@ public class HiddenScenesWinPanel : BasicCanvasFader
         goDoubleVideoValue.GetComponent<TextMeshProUGUI>().SetText("2x");
         goTotalValue.GetComponent<TextMeshProUGUI>().SetText((originalScore*GameSettings.MASTERY_MULTIPLIERS[model.currentMastery]*2f).ToString("n0"));
 
-        model.score = Mathf.CeilToInt(originalScore * GameSettings.MASTERY_MULTIPLIERS[model.currentMastery]*2f);
+        model.score = Mathf.RoundToInt(originalScore * GameSettings.MASTERY_MULTIPLIERS[model.currentMastery]*2f);
         
         goButtonDouble.SetActive(false);
         model.gameCore.LogCustomEvent("AdView:Rewarded:Complete", 0);
