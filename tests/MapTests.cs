@@ -75,6 +75,9 @@ public class MapTests : GameTest
 		Assert.True(Scenes.RunUntil(() => music[1].volume >= 0.7f && music[0].volume <= 0 && Text(Menu.textStars) == "000", 3));
 		// map 2's art is not here and its gate is shut: the not-loaded panel shows it locked
 		Assert.Equal((true, true, false), (Menu.goLoadingPanel.gameObject.activeSelf, Menu.goLoadingPanel.disabledPanel.activeSelf, Menu.goLoadingPanel.downloadPanel.activeSelf));
+		// a level whose art is not loaded takes no tap
+		Run("tap LevelHolderSprite (22)");
+		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT, false), (Core.gameState, Detail.gameObject.activeSelf));
 	}
 
 	// Job 10
@@ -192,6 +195,10 @@ public class MapTests : GameTest
 		Assert.InRange(Save.totalCoins, 30000 * 11, 50000 * 11);   // 10000 x (12 unlocked - 1), times 3 to 5
 		Assert.InRange(Save.totalDiamonds, 1, 2);
 		Assert.Equal(("+" + N(Save.totalCoins), "+" + Save.totalDiamonds), (Text(chest.coinsText), Text(chest.diamondsText)));
+		// the opened chest pays once
+		var paid = (Save.totalCoins, Save.totalDiamonds);
+		Run("wait 1", "tap SuperChestSprite", "wait 5");
+		Assert.Equal(paid, (Save.totalCoins, Save.totalDiamonds));
 	}
 
 	[Fact]

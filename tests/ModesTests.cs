@@ -179,6 +179,11 @@ public class ModesTests : GameTest
 		Assert.Equal("You have received 5 diamonds for completing an offer!", Text(Core.modelMenu.goMessagePanel.messageText));
 		Run("press GameShopPanel.ClickBackToGame", "wait 1.5");
 		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT, false), (Core.gameState, Core.goShopCanvas.activeSelf));
+
+		// from classic, the result returns to the classic grid, which takes taps again
+		Run("press GameMenuModel.ClickBackToMenu", "wait 1", "press GameCore.ClickClassicMode", "press ClassicModeModel.ClickChooseMode 1", "press ClassicModeModel.ClickOpenShop",
+			"press GameShopPanel.PurchaseProduct diamonds10", "press PurchaseResultPanel.ClickBackToGame", "wait 1", "tap ClassicModeLevelHolder(Clone)#1");
+		Assert.Equal((GameSettings.GAME_STATE_CLASSIC_MODE_STEP_3, true), (Core.gameState, Classic.goDetailPanel.gameObject.activeSelf));
 	}
 
 	// paid (only a test can make it so): diamonds added, the bigger packs remove ads, the business event logged
@@ -228,16 +233,19 @@ public class ModesTests : GameTest
 		Back(11, 2, m.goMapLockedPanel.gameObject);
 
 		Run("drag 540 100 540 1800", "drag 540 100 540 1800", "tap LevelHolderSprite", "press GameLevelDetail.ClickPlay 1", "wait 1.2", "press HiddenScenesGameLogic.PlayClicked", "wait 2.5");
-		Back(0, 0);
+		Back(0, 1);
 		Assert.True(Game.goPausePanel.gameObject.activeSelf);
-		Run("press HiddenScenesGameLogic.ClickClosePauseMenu", "press HiddenScenesGameLogic.ClickHelp");
+		Back(1, 0, Game.goPausePanel.gameObject);
+		Run("press HiddenScenesGameLogic.ClickHelp");
 		Back(16, 16);
 		Run("press HiddenScenesGameLogic.QuitHelp");
 		Solve();
 		Run("wait 3", "press HiddenScenesGameLogic.ContinueWin", "wait 1", "press HiddenScenesGameLogic.BackToMap", "wait 1");
 		Back(13, 2, m.goReviewRequestPanel.gameObject);
 		Back(2, 10, Core.goMapCanvas);
-		Run("press GameCore.ClickClassicMode", "wait 1");
+		Run("press GameCore.ClickClassicMode", "wait 1", "press ClassicModeModel.ClickGallery", "wait 1");
+		Back(8, 19, Core.goGalleryCanvas);
+		Assert.True(Core.goClassicCanvas.activeSelf);
 		Back(19, 10, Core.goClassicCanvas);
 		Assert.Equal((true, false), (Core.goTitleCanvas.activeSelf, Core.gameConfig.goWoodBackground.activeSelf));
 	}

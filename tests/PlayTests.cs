@@ -209,13 +209,15 @@ public class PlayTests : GameTest
 			new[] { w.goBaseValue, w.goNoHintsBonusValue, w.goPerfectGameBonusValue, w.goStarBonusValue, w.goTotalValue }.Select(Text));
 		Assert.True(w.goButtonBackToMenu.activeSelf && w.goButtonDouble.activeSelf);
 		Run("press HiddenScenesGameLogic.BackToMap", "wait 1");
-		Assert.Equal(GameSettings.GAME_STATE_LEVEL_SELECT, Core.gameState);
+		Assert.Equal(GameSettings.GAME_STATE_LEVEL_SELECT_GENERAL_MESSAGE, Core.gameState);
 		var s = Saved;
 		Assert.Equal((score + 4000, score + 4000, true, 1, 1), (s.totalCoins, s.levels[0].masteries[0].bestScore, s.levels[0].masteries[0].completed, s.totalStars, s.levelsCompleted));
 		Assert.StartsWith("Nice work!", Text(Core.modelMenu.goMessagePanel.messageText));
 		Assert.True(s.backToMapTutorialShown && Core.goMapCanvas.activeSelf && Core.modelMenu.goMessagePanel.gameObject.activeSelf);
 		Assert.Equal(new[] { true, false, false, false, false }, GameObject.Find("LevelHolderSprite").GetComponent<GameMenuLevelHolder>().stars.Select(g => g.activeSelf));
 		Assert.Empty(GameObject.FindGameObjectsWithTag("LiveDG"));
+		Run("key escape", "wait 1");   // the back key closes the tip
+		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT, false), (Core.gameState, Core.modelMenu.goMessagePanel.gameObject.activeSelf));
 	}
 
 	// ---- the rules the jobs rest on ----

@@ -14,7 +14,7 @@ public class GameMenuLevelHolder : MonoBehaviour {
 	bool bouncing;
 	bool levelImageInitialized = false;
 	bool isOver;
-	bool allowClicks = true;
+	public bool allowClicks = true;
 	GameMenuModel model;
 	
 	

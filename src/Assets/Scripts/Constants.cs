@@ -14,7 +14,7 @@ public class Constants {
 	public const int STATE_CLASSIC_CHOOSE_MODE		= GameSettings.GAME_STATE_CLASSIC_MODE_STEP_1;
 	public const int STATE_CLASSIC_CHOOSE_SIZE		= GameSettings.GAME_STATE_CLASSIC_MODE_STEP_2;
 	public const int STATE_CLASSIC_CHOOSE_LEVEL		= GameSettings.GAME_STATE_CLASSIC_MODE_STEP_3;
-	public const int STATE_CLASSIC_LEVEL_SELECTED	= 22;
+	public const int STATE_CLASSIC_LEVEL_SELECTED	= GameSettings.GAME_STATE_CLASSIC_MODE_STEP_3;
 
 	// masteries the classic mode plays
 	public const int DIFFICULTY_TINY_SWAP	= 1;

@@ -453,7 +453,7 @@ public class GameCore : MonoBehaviour {
 					modelGallery.ClickCloseGalleryView();
 					break;
 				case 8: // GALLERY_PANEL_SHOWN
-					CloseGallery(true);
+					modelGallery.ClickBackToMap();
 					break;
 				case 5: // DAILY_CHEST_SHOWN
 					modelMenu.CloseDailyChest();
@@ -730,6 +730,7 @@ public class GameCore : MonoBehaviour {
 				modelMenu.goMessagePanel.FadePanel(true);
 				GamePersistence.current.backToMapTutorialShown = true;
 				SaveLoad.Save();
+				gameState = 7;
 			}
 			else if (GamePersistence.current.levelsCompleted >= 10 && !GamePersistence.current.reviewAsked)
 			{
@@ -1041,7 +1042,7 @@ public class GameCore : MonoBehaviour {
 	}
 
 	private void OnPurchaseFailed() {
-		goPurchaseResultPanel.Init(0, "Failed to Purchase", true);
+		goPurchaseResultPanel.Init(0, "Failed to Purchase", gameConfig.goMapHolder.activeSelf);
 		goPurchaseResultPanel.FadePanel(true);
 		goShopCanvas.SetActive(true);
 		gameState = 14;
@@ -1084,7 +1085,7 @@ public class GameCore : MonoBehaviour {
 		modelMenu.UpdateDiamondDisplay(true);
 		modelClassicMode.UpdateDiamondDisplay(true);
 
-		goPurchaseResultPanel.Init(currencyPurchased, "Unknown", true);
+		goPurchaseResultPanel.Init(currencyPurchased, "Unknown", gameConfig.goMapHolder.activeSelf);
 		goPurchaseResultPanel.FadePanel(true);
 		goShopCanvas.SetActive(true);
 
@@ -1095,7 +1096,7 @@ public class GameCore : MonoBehaviour {
 	}
 
 	private void OnConsumeFailed() {
-		goPurchaseResultPanel.Init(0, "Failed to Consume", true);
+		goPurchaseResultPanel.Init(0, "Failed to Consume", gameConfig.goMapHolder.activeSelf);
 		goPurchaseResultPanel.FadePanel(true);
 		goShopCanvas.SetActive(true);
 		gameState = 14;
@@ -1112,7 +1113,7 @@ public class GameCore : MonoBehaviour {
 			gameState = 2;
 		}
 		else {
-			gameState = 19;
+			modelClassicMode.ShopClosed();
 		}
 	}
 

@@ -733,12 +733,14 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 	public void ClickPause () {
 		if (this.gameActive == true) {
 			gameActive = false;
+			gameCore.gameState = GameSettings.GAME_STATE_PLAYING_PAUSED;
 			goPausePanel.FadePanel (true);
 		}
 	}
 
 	public void ClickClosePauseMenu () {
 		this.gameActive = true;
+		gameCore.gameState = GameCore.GameState.GameActive;
 		goPausePanel.FadePanel (false);
 	}
 

@@ -88,14 +88,21 @@ public class TouchHandler {
 						}
 						break;
 					case GameSettings.GAME_STATE_LEVEL_SELECT:
+						// a holder, gate or chest that allows no clicks (art not loaded, opened) takes no tap
 						if (go.GetComponent<GameMenuLevelHolder>() != null) {
-							gameCore.modelMenu.ClickLevel(go.GetComponent<GameMenuLevelHolder>());
+							if (go.GetComponent<GameMenuLevelHolder>().allowClicks) {
+								gameCore.modelMenu.ClickLevel(go.GetComponent<GameMenuLevelHolder>());
+							}
 						}
 						else if (go.GetComponent<MapLock>() != null) {
-							gameCore.modelMenu.MapLockClicked(go.GetComponent<MapLock>().lockIndex);
+							if (go.GetComponent<MapLock>().allowClicks) {
+								gameCore.modelMenu.MapLockClicked(go.GetComponent<MapLock>().lockIndex);
+							}
 						}
 						else if (go.GetComponent<SuperChest>() != null) {
-							gameCore.modelMenu.SuperChestClicked(go.GetComponent<SuperChest>().chestIndex);
+							if (go.GetComponent<SuperChest>().allowClicks) {
+								gameCore.modelMenu.SuperChestClicked(go.GetComponent<SuperChest>().chestIndex);
+							}
 						}
 						break;
 					case Constants.STATE_CLASSIC_CHOOSE_LEVEL:

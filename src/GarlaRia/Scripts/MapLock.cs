@@ -18,7 +18,7 @@ public class MapLock : MonoBehaviour
     public int lockIndex;
     private bool shaking;
     private bool wasShaking;
-    private bool allowClicks;
+    public bool allowClicks;
     private bool isOver;
 
     public void Init(int index)

@@ -25,7 +25,7 @@ public class SuperChest : MonoBehaviour
     bool shaking;
     bool wasShaking;
     bool isOver;
-    bool allowClicks = true;
+    public bool allowClicks = true;
 
     public void Init(int index)
     {
