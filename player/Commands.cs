@@ -138,14 +138,32 @@ public class Commands
 		// a model's buttons are on its canvas: while that is hidden they can't be pressed
 		var canvas = Scenes.CanvasModels.FirstOrDefault(kv => kv.Value.Contains(comp) && !(comp is GameCore)).Key;
 		if (canvas != null && !canvas.activeInHierarchy) { Write(typeName + "'s screen (" + canvas.name + ") is not shown"); return; }
-		var methods = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+		var methods = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.Where(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1)).ToList();
-		if (methods.Count == 0) { Write(typeName + " has no method " + methodName + (arg == null ? "()" : "(arg)")); return; }
+		if (methods.Count == 0) { Write(typeName + " has no public method " + methodName + (arg == null ? "()" : "(arg)")); return; }
+		// as a button: only while the button the game's code hides or disables is shown and interactable
+		string refused = ButtonRefusal(comp.GetType().Name + "." + methodName, arg, comp);
+		if (refused != null) { Write(refused); return; }
 		var method = methods[0];
 		object[] args = arg == null ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
 		try { method.Invoke(comp, args); }
 		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		Host.Step();
+	}
+
+	static string ButtonRefusal(string method, string arg, Component comp)
+	{
+		foreach (var (m, a, field) in Wiring.Buttons.Where(b => b.method == method && (b.arg == null || b.arg == arg?.Trim())))
+		{
+			int dot = field.IndexOf('.');
+			var owner = dot < 0 ? comp : Host.AllObjects.SelectMany(g => g.GetComponents<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == field.Substring(0, dot));
+			string name = field.Substring(dot + 1);
+			var value = owner?.GetType().GetField(name)?.GetValue(owner);
+			var button = value as GameObject ?? (value as Component)?.gameObject;
+			if (button == null || !button.activeInHierarchy) return name + " is hidden";
+			if (button.GetComponent<Button>()?.interactable == false) return name + " is disabled";
+		}
+		return null;
 	}
 
 	static bool IsA(Type t, string name) { for (; t != null; t = t.BaseType) if (t.Name == name) return true; return false; }

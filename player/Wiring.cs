@@ -72,6 +72,42 @@ GameMenuLevelHolder levelImagePanel: levelImage
 ClassicModeLevelHolder levelImagePanel: levelImage
 GameCore goShopCanvas: goShop goPurchaseResultPanel");
 
+	// "Type.Method [arg] <- button": the button (a field of Type, or Owner.field) through which a method is pressed, where the game's code hides or disables it.
+	public static readonly (string method, string arg, string button)[] Buttons = ParseButtons(@"
+GameLevelDetail.ClickUnlockCoins <- buttonUnlockCoins
+GameLevelDetail.ClickUnlockHalfPrice <- buttonUnlockVideo
+GameLevelDetail.ClickUnlockDiamonds <- buttonUnlockDiamonds
+GameLevelDetail.ClickPlay 1 <- buttonPlaySwap
+GameLevelDetail.ClickPlay 2 <- buttonPlayLarge
+GameLevelDetail.ClickPlay 3 <- buttonPlayInsane
+GameLevelDetail.ClickPlay 4 <- buttonPlayFlip
+GameLevelDetail.ClickPlay 5 <- buttonPlayRotate
+GameLevelDetail.ClickSaveToGallery <- buttonSaveToGallery
+ClassicModeLevelDetail.ClickUnlockCoins <- buttonUnlockCoins
+ClassicModeLevelDetail.ClickUnlockHalfPrice <- buttonUnlockVideo
+ClassicModeLevelDetail.ClickUnlockDiamonds <- buttonUnlockDiamonds
+ClassicModeLevelDetail.ClickSaveToGallery <- buttonSaveToGallery
+GalleryModel.ClickSaveToGallery <- buttonSaveToGallery
+GalleryModel.ClickLeft <- buttonLeft
+GalleryModel.ClickRight <- buttonRight
+GameDailyChest.ClickOpenChest <- goChest
+HiddenScenesGameLogic.PlayClicked <- buttonPlay
+HiddenScenesGameLogic.ContinueWin <- goContinuePanel
+HiddenScenesGameLogic.BackToMap <- goWinPanel
+GameMenuModel.ClickGallery <- buttonGallery
+GameMenuModel.ClickOpenShop <- buttonShop
+GameMenuModel.ClickLike <- buttonFacebook
+TitleModel.ClickPlay <- goButtonPlay
+GameCore.ClickClassicMode <- TitleModel.goButtonClassicMode
+GameMenuModel.DebugThing <- goDebugPanel
+ClassicModeModel.DebugThing <- goDebugPanel
+HiddenScenesGameLogic.DebugThing <- goDebugPanel");
+
+	static (string, string, string)[] ParseButtons(string spec) => spec.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line =>
+	{
+		var (press, button) = (line.Split(" <- ")[0].Split(' '), line.Split(" <- ")[1]);
+		return (press[0], press.Length > 1 ? press[1] : null, button);
+	}).ToArray();
 	static Regex R(string s) => new Regex(s, RegexOptions.Compiled);
 	static Type[] T(params Type[] t) => t;
 	static Dictionary<string, string> ParseNest(string spec)

@@ -17,10 +17,10 @@ public abstract class GameTest : IDisposable
 	protected static string Cdn => "file://" + Path.GetFullPath(Path.Combine(Options.DefaultStreaming(), "../../../stubs/cdn")) + "/";
 
 	// Starts the loader with this test's data folder and runs on to the title.
-	protected void Start(string bundles = null, string scene = null)
+	protected void Start(string bundles = null, string scene = null, bool debug = false)
 	{
 		Cmd = new Commands(line => Log.AppendLine(line));
-		Scenes.Start(new Options { Data = Data, Bundles = bundles, Scene = scene });
+		Scenes.Start(new Options { Data = Data, Bundles = bundles, Scene = scene, Debug = debug });
 		if (scene == null) Assert.True(Scenes.ToTitle(), "the title did not come up");
 		else Host.Step();
 	}

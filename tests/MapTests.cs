@@ -30,14 +30,14 @@ public class MapTests : GameTest
 	}
 
 	// Starts on a save edited as given (first Play done, today's chest taken unless edited), then Play opens the map.
-	void OpenMap(Action<GamePersistence> edit = null, string bundles = null)
+	void OpenMap(Action<GamePersistence> edit = null, string bundles = null, bool debug = false)
 	{
 		Start(bundles);
 		Save.firstPlayClicked = true;
 		Save.lastDailyReward = Day();
 		edit?.Invoke(Save);
 		SaveLoad.Save();
-		Start(bundles);
+		Start(bundles, debug: debug);
 		Run("press TitleModel.ClickPlay");
 	}
 
@@ -238,7 +238,7 @@ public class MapTests : GameTest
 		Assert.Equal(("Sprites/Default", "Sprites/Default"), (Shader(LevelMap(2)), Shader(Holder(20).gameObject)));
 		Assert.Equal(2, Directory.GetFiles(Cache).Length);
 
-		Start(Cdn);
+		Start(Cdn, debug: true);
 		Assert.Equal((2, "Sprites/Default"), (Core.bundleState[1], Shader(LevelMap(2))));
 		Run("press TitleModel.ClickPlay", "press GameMenuModel.DebugThing 6");
 		Assert.False(Directory.Exists(Cache) && Directory.EnumerateFiles(Cache).Any());
@@ -277,7 +277,7 @@ public class MapTests : GameTest
 	[Fact]
 	public void MapPauseSetsVolumesMessagesShowLikeOpensFacebookAndBackGoesToTitle()
 	{
-		OpenMap();
+		OpenMap(s => s.buttonFacebookRevealed = true);
 		Run("press GameMenuModel.ClickPause");
 		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT_PAUSED, true), (Core.gameState, Menu.goPausePanel.gameObject.activeSelf));
 		Run("slide sliderBG 0.3", "slide sliderFX 0.2");
@@ -300,7 +300,7 @@ public class MapTests : GameTest
 	[InlineData("ClickBackToGame")]
 	public void ReviewRequestAfterTheTenthLevelOpensTheStoreOrRemembersNo(string answer)
 	{
-		OpenMap(s => { s.levelsCompleted = 9; s.backToMapTutorialShown = true; s.tutorialsShown[0] = true; });
+		OpenMap(s => { s.levelsCompleted = 9; s.backToMapTutorialShown = true; s.tutorialsShown[0] = true; }, debug: true);
 		Run("tap LevelHolderSprite", "press GameLevelDetail.ClickPlay 1", "press HiddenScenesGameLogic.DebugThing 2", "wait 1.5",
 			"press HiddenScenesGameLogic.ContinueWin", "press HiddenScenesGameLogic.BackToMap");
 		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT_REVIEW_REQUEST, true), (Core.gameState, Menu.goReviewRequestPanel.gameObject.activeSelf));

@@ -141,6 +141,9 @@ public class ModesTests : GameTest
 		Save.totalCoins = 4999;
 		Run("press GameCore.ClickClassicMode", "press ClassicModeModel.ClickChooseMode 1", "tap ClassicModeLevelHolder(Clone)#1");
 		Assert.False(Classic.goDetailPanel.buttonSaveToGallery.GetComponent<UnityEngine.UI.Button>().interactable);
+		// pressed as its button, the disabled save is refused and the coins stay
+		Assert.Contains("buttonSaveToGallery is disabled", Run("press ClassicModeLevelDetail.ClickSaveToGallery"));
+		Assert.Equal((4999, false), (Save.totalCoins, Save.levels[0].savedToGallery));
 		Run("press ClassicModeModel.ClickGallery", "wait 1");
 		Assert.True(Core.modelGallery.goNotSavedPanel.activeSelf);
 		Assert.False(Core.modelGallery.buttonSaveToGallery.GetComponent<UnityEngine.UI.Button>().interactable);
@@ -157,6 +160,9 @@ public class ModesTests : GameTest
 	[Fact]
 	public void ShopUnpaidPurchaseTransferOfferwallAndClose()
 	{
+		Start();
+		Save.buttonShopRevealed = true;   // a save where the shop button was revealed
+		SaveLoad.Save();
 		Start();
 		ToMap();
 		Save.totalDiamonds = 3;
@@ -191,6 +197,9 @@ public class ModesTests : GameTest
 	public void PaidPurchaseAddsDiamondsAndRemovesAds()
 	{
 		Start();
+		Save.buttonShopRevealed = true;   // a save where the shop button was revealed
+		SaveLoad.Save();
+		Start();
 		ToMap();
 		Enhance.Purchases.TestPaid = true;
 		Run("press GameMenuModel.ClickOpenShop", "press GameShopPanel.PurchaseProduct diamonds10");
@@ -207,6 +216,9 @@ public class ModesTests : GameTest
 		Start();
 		Save.tutorialsShown = new[] { true, true, true, true, true };
 		(Save.firstPlayClicked, Save.lastDailyReward, Save.levelsCompleted, Save.backToMapTutorialShown) = (true, 20200101, 9, true);
+		(Save.buttonGalleryRevealed, Save.buttonShopRevealed) = (true, true);
+		SaveLoad.Save();
+		Start();
 		var m = Core.modelMenu;
 		void Back(int from, int to, GameObject closed = null)
 		{
@@ -261,7 +273,7 @@ public class ModesTests : GameTest
 		var (coins, best) = (Save.totalCoins, Save.levels[0].masteries[0].bestScore);
 		Assert.True(coins > 0 && best > 0);
 
-		Start();
+		Start(debug: true);
 		Assert.Equal((coins, 1, 1, best, 0.3f, true), (Save.totalCoins, Save.totalStars, Save.levelsCompleted, Save.levels[0].masteries[0].bestScore, Save.volumeBG, Save.firstPlayClicked));
 		Assert.Equal(0.3f, Core.gameConfig.bgMusics[0].volume);
 		Run("press TitleModel.ClickPlay", "wait 1");
@@ -313,10 +325,9 @@ public class ModesTests : GameTest
 	[Fact]
 	public void DebugPanelsMapLevelAndClassic()
 	{
-		Start();
+		Start(debug: true);
 		ToMap();
 		var m = Core.modelMenu;
-		m.goDebugPanel.SetActive(true);
 		Run("press GameMenuModel.DebugThing 0", "press GameMenuModel.DebugThing 1", "press GameMenuModel.DebugThing 2", "press GameMenuModel.DebugThing 8", "wait 1.1");
 		Assert.Equal((10000 + 5000, 1, 2), (Save.totalCoins, Save.totalDiamonds, Save.totalStars));
 		Assert.True(Save.levels.Count(l => l.masteries[0].completed && l.masteries[1].completed && !l.locked) == 1);
