@@ -153,7 +153,7 @@ public class Commands
 
 	static string ButtonRefusal(string method, string arg, Component comp)
 	{
-		foreach (var (m, a, field) in Wiring.Buttons.Where(b => b.method == method && (b.arg == null || b.arg == arg?.Trim())))
+		foreach (var field in Wiring.Buttons.Where(b => b.method == method && (b.arg == null || b.arg == arg)).Select(b => b.button))
 		{
 			int dot = field.IndexOf('.');
 			var owner = dot < 0 ? comp : Host.AllObjects.SelectMany(g => g.GetComponents<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == field.Substring(0, dot));

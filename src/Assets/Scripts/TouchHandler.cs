@@ -89,20 +89,17 @@ public class TouchHandler {
 						break;
 					case GameSettings.GAME_STATE_LEVEL_SELECT:
 						// a holder, gate or chest that allows no clicks (art not loaded, opened) takes no tap
-						if (go.GetComponent<GameMenuLevelHolder>() != null) {
-							if (go.GetComponent<GameMenuLevelHolder>().allowClicks) {
-								gameCore.modelMenu.ClickLevel(go.GetComponent<GameMenuLevelHolder>());
-							}
+						GameMenuLevelHolder level = go.GetComponent<GameMenuLevelHolder>();
+						MapLock mapLock = go.GetComponent<MapLock>();
+						SuperChest chest = go.GetComponent<SuperChest>();
+						if (level != null && level.allowClicks) {
+							gameCore.modelMenu.ClickLevel(level);
 						}
-						else if (go.GetComponent<MapLock>() != null) {
-							if (go.GetComponent<MapLock>().allowClicks) {
-								gameCore.modelMenu.MapLockClicked(go.GetComponent<MapLock>().lockIndex);
-							}
+						else if (mapLock != null && mapLock.allowClicks) {
+							gameCore.modelMenu.MapLockClicked(mapLock.lockIndex);
 						}
-						else if (go.GetComponent<SuperChest>() != null) {
-							if (go.GetComponent<SuperChest>().allowClicks) {
-								gameCore.modelMenu.SuperChestClicked(go.GetComponent<SuperChest>().chestIndex);
-							}
+						else if (chest != null && chest.allowClicks) {
+							gameCore.modelMenu.SuperChestClicked(chest.chestIndex);
 						}
 						break;
 					case Constants.STATE_CLASSIC_CHOOSE_LEVEL:
