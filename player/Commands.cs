@@ -131,7 +131,7 @@ public class Commands
 		{
 			// a static helper of the game's (GameSettings.GetLevelConfig 7): its result is printed
 			var r = statics[0].Invoke(null, arg == null ? null : new[] { Convert(arg, statics[0].GetParameters()[0].ParameterType) });
-			Write(r == null ? "done" : string.Join(", ", r.GetType().GetFields().Select(f => f.Name + " " + Fmt(f.GetValue(r))).DefaultIfEmpty(Fmt(r))));
+			Write(r == null ? "done" : string.Join(", ", r.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Select(f => f.Name + " " + Fmt(f.GetValue(r))).DefaultIfEmpty(Fmt(r))));
 			return;
 		}
 		if (comp == null) { Write("no active " + typeName); return; }

@@ -185,8 +185,8 @@ public class MapTests : GameTest
 	[Fact]
 	public void SuperChestOpensWithSixtyStarsForCoinsAndDiamonds()
 	{
-		OpenMap(s => Stars(s, 1, 60));
-		Run(Down);
+		OpenMap(s => { Stars(s, 1, 60); s.lastDailyReward = Day(-1); });
+		Run("key escape", Down);   // the daily chest left for later
 		var chest = Core.gameConfig.superChests[0].GetComponent<SuperChest>();
 		Assert.Equal("60 / 60", Text(chest.chestText));
 		Run("tap SuperChestSprite");
@@ -195,6 +195,7 @@ public class MapTests : GameTest
 		Assert.InRange(Save.totalCoins, 30000 * 11, 50000 * 11);   // 10000 x (12 unlocked - 1), times 3 to 5
 		Assert.InRange(Save.totalDiamonds, 1, 2);
 		Assert.Equal(("+" + N(Save.totalCoins), "+" + Save.totalDiamonds), (Text(chest.coinsText), Text(chest.diamondsText)));
+		Assert.Equal(Day(-1), JsonUtility.FromJson<GamePersistence>(PlayerPrefs.GetString("GameSave")).lastDailyReward);   // the daily chest is still due
 		// the opened chest pays once
 		var paid = (Save.totalCoins, Save.totalDiamonds);
 		Run("wait 1", "tap SuperChestSprite", "wait 5");
@@ -237,6 +238,7 @@ public class MapTests : GameTest
 		Assert.Equal(1f, panel.sliderProgress.value);
 		Assert.Equal(("Sprites/Default", "Sprites/Default"), (Shader(LevelMap(2)), Shader(Holder(20).gameObject)));
 		Assert.Equal(2, Directory.GetFiles(Cache).Length);
+		Assert.DoesNotContain("can't be loaded", Log.ToString());   // each downloaded bundle is the one kept
 
 		Start(Cdn, debug: true);
 		Assert.Equal((2, "Sprites/Default"), (Core.bundleState[1], Shader(LevelMap(2))));
@@ -256,6 +258,15 @@ public class MapTests : GameTest
 		Assert.NotEqual(2, Core.bundleState[1]);
 		Assert.Equal(("Unlit/GreyScale", "Unlit/GreyScale"), (Shader(LevelMap(2)), Shader(Holder(20).gameObject)));
 		Assert.False(Directory.Exists(Cache) && Directory.EnumerateFiles(Cache).Any());
+
+		// the set arrives but not its icons: the map is marked loaded and the debug purge still clears it
+		string cdn = Directory.CreateDirectory(Path.Combine(Data, "cdn")).FullName;
+		File.Copy(Path.Combine(new Uri(Cdn).LocalPath, "fairywonderlandset2"), Path.Combine(cdn, "fairywonderlandset2"));
+		OpenMap(s => { Stars(s, 1, 40); s.mapsUnlocked[0] = true; }, "file://" + cdn + "/", debug: true);
+		Run(Down, Down, "press MapNotLoadedPanel.ClickLoadLevel");
+		Assert.True(Fetched(() => Core.bundleState[1] == 2));
+		Run("press GameMenuModel.DebugThing 6");
+		Assert.Equal(0, Core.bundleState[1]);
 	}
 
 	[Fact]
@@ -284,6 +295,10 @@ public class MapTests : GameTest
 		Assert.Equal((0.3f, 0.2f, 0.3f, 0.2f), (Save.volumeBG, Save.volumeFX, Core.gameConfig.bgMusics[0].volume, Core.soundEffects[5].volume));
 		Run("press GameMenuPausePanel.ClickContinue");
 		Assert.Equal(GameSettings.GAME_STATE_LEVEL_SELECT, Core.gameState);
+		// paused again while the panel still fades out: it fades back in and stays
+		Run("press GameMenuModel.ClickPause", "wait 1");
+		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT_PAUSED, true, 1f), (Core.gameState, Menu.goPausePanel.gameObject.activeSelf, Menu.goPausePanel.GetComponent<CanvasGroup>().alpha));
+		Run("press GameMenuPausePanel.ClickContinue", "wait 0.6");
 
 		Assert.Contains("OpenURL: https://www.facebook.com/ExampleGamePage/", Run("press GameMenuModel.ClickLike"));
 		Run("offerwall 3");

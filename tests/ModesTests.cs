@@ -248,6 +248,12 @@ public class ModesTests : GameTest
 		Back(0, 1);
 		Assert.True(Game.goPausePanel.gameObject.activeSelf);
 		Back(1, 0, Game.goPausePanel.gameObject);
+		// a back key held over several frames acts once
+		Input.SetKey(KeyCode.Escape, true);
+		Run("wait 0.2");
+		Input.SetKey(KeyCode.Escape, false);
+		Assert.Equal(1, Core.gameState);
+		Back(1, 0, Game.goPausePanel.gameObject);
 		Run("press HiddenScenesGameLogic.ClickHelp");
 		Back(16, 16);
 		Run("press HiddenScenesGameLogic.QuitHelp");
@@ -330,7 +336,7 @@ public class ModesTests : GameTest
 		var m = Core.modelMenu;
 		Run("press GameMenuModel.DebugThing 0", "press GameMenuModel.DebugThing 1", "press GameMenuModel.DebugThing 2", "press GameMenuModel.DebugThing 8", "wait 1.1");
 		Assert.Equal((10000 + 5000, 1, 2), (Save.totalCoins, Save.totalDiamonds, Save.totalStars));
-		Assert.True(Save.levels.Count(l => l.masteries[0].completed && l.masteries[1].completed && !l.locked) == 1);
+		Assert.Equal(new[] { 0 }, Enumerable.Range(0, 100).Where(i => Save.levels[i].masteries[0].completed && Save.levels[i].masteries[1].completed && !Save.levels[i].locked));
 		Assert.True(m.buttonGallery.activeSelf && m.buttonShop.activeSelf && m.buttonFacebook.activeSelf);
 		Assert.Equal(("2", true), (Text(m.textGameState), int.Parse(Text(m.textFPS)) > 0));
 		Run("press GameMenuModel.DebugThing 4");
@@ -341,7 +347,7 @@ public class ModesTests : GameTest
 		Run("press HiddenScenesGameLogic.DebugThing 0", "press HiddenScenesGameLogic.DebugThing 2", "wait 3");
 		Assert.Equal((1000, true), (Game.score, Game.goContinuePanel.activeSelf));
 		Run("press HiddenScenesGameLogic.ContinueWin", "wait 1", "press HiddenScenesGameLogic.BackToMap", "wait 1");
-		Assert.True(Save.levels[1].masteries[1].completed);
+		Assert.Equal(6000, Save.levels[0].masteries[1].bestScore);   // the win counts for the level opened from the map
 
 		int coins = Save.totalCoins;
 		Run("press GameMenuModel.CloseMessagePanel", "press GameMenuModel.ClickBackToMenu", "wait 1", "press GameCore.ClickClassicMode", "press ClassicModeModel.DebugThing 0");
@@ -361,6 +367,8 @@ public class ModesTests : GameTest
 		Assert.Equal(25, pieces.Select(p => (Mathf.Round(p.transform.position.x), Mathf.Round(p.transform.position.y))).Distinct().Count());
 		Assert.True(Debug.LinesDrawn > 0);
 		Assert.Contains("Add components to Piece 24", Log.ToString());
+		var random = new SeededRandom();   // Park-Miller: the third value overflows 32 bits on the way
+		Assert.Equal(new uint[] { 16807, 282475249, 1622650073 }, new[] { random.nextInt(), random.nextInt(), random.nextInt() });
 	}
 
 	[Fact]

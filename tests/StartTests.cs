@@ -32,5 +32,6 @@ public class StartTests : GameTest
 		Assert.False(Save.firstSession);
 		Assert.Equal((false, true), (title.goChestAvailable.activeSelf, title.goChestUnavailable.activeSelf));
 		Assert.Matches(@"^Available in: \d{1,2}:\d\d$", title.goUnavailableTextDetails.GetComponent<TMP_Text>().text);
+		Assert.Equal("False", Run("press GameSettings.IsPointerOverUIObject").Trim());   // a static helper's plain result, as it is
 	}
 }

@@ -23,12 +23,22 @@ namespace UnityEngine {
 		string path;
 		string[] names;
 		readonly List<Object> loaded = new List<Object>();
+		// The files of the bundles loaded now: as in Unity, a file loads once until its bundle is unloaded.
+		static readonly HashSet<string> live = new HashSet<string>();
+		static AssetBundle() { Host.OnReset += live.Clear; }
+		internal static bool IsLoaded(string path) => live.Contains(Path.GetFullPath(path));
 
-		// A zip whose entries are the bundle's assets; null (with Unity's error) when the file is missing or not a zip.
+		// A zip whose entries are the bundle's assets; null (with Unity's error) when the file is missing or not a zip, or already loaded.
 		public static AssetBundle LoadFromFile(string path) {
+			if (IsLoaded(path)) {
+				Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+				return null;
+			}
 			try {
 				using var zip = ZipFile.OpenRead(path);
-				return new AssetBundle { path = path, name = Path.GetFileName(path), names = zip.Entries.Where(e => e.Name != "").Select(e => e.FullName.ToLowerInvariant()).ToArray() };
+				var bundle = new AssetBundle { path = path, name = Path.GetFileName(path), names = zip.Entries.Where(e => e.Name != "").Select(e => e.FullName.ToLowerInvariant()).ToArray() };
+				live.Add(Path.GetFullPath(path));
+				return bundle;
 			}
 			catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException) {
 				Debug.LogError("Unable to open archive file: " + path);
@@ -52,6 +62,7 @@ namespace UnityEngine {
 		public void Unload(bool unloadAllLoadedObjects) {
 			if (unloadAllLoadedObjects) foreach (var o in loaded) DestroyImmediate(o);
 			loaded.Clear();
+			live.Remove(Path.GetFullPath(path));
 			DestroyImmediate(this);
 		}
 	}
@@ -66,8 +77,13 @@ namespace UnityEngine {
 		public static bool IsVersionCached(string url, Hash128 hash) => File.Exists(PathFor(url, hash));
 		// Like Unity, a cached bundle still loaded is kept, and the answer is then false.
 		public static bool ClearCache() {
-			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
-			return true;
+			bool all = true;
+			if (Directory.Exists(Folder))
+				foreach (var file in Directory.GetFiles(Folder)) {
+					if (AssetBundle.IsLoaded(file)) all = false;
+					else File.Delete(file);
+				}
+			return all;
 		}
 	}
 }
@@ -88,7 +104,8 @@ namespace UnityEngine.Networking {
 			Host.OnFrame += () => {
 				foreach (var (r, op) in running.ToArray()) {
 					op.progress = r.downloadProgress;
-					if (r.isDone) { running.Remove((r, op)); op.Complete(); }
+					// as in Unity, a downloaded bundle is loaded when its request completes
+					if (r.isDone) { running.Remove((r, op)); _ = r.handler.assetBundle; op.Complete(); }
 				}
 			};
 			Host.OnReset += running.Clear;
@@ -122,7 +139,7 @@ namespace UnityEngine.Networking {
 		public AsyncOperation Send() {
 			var op = new AsyncOperation();
 			string cached = Caching.PathFor(url, hash);
-			if (File.Exists(cached)) { handler.file = cached; done = true; op.Complete(); return op; }
+			if (File.Exists(cached)) { handler.file = cached; done = true; _ = handler.assetBundle; op.Complete(); return op; }
 			running.Add((this, op));
 			Task.Run(() => Fetch(cached));
 			return op;

@@ -304,6 +304,7 @@ public class GameCore : MonoBehaviour {
 			if (tempBundle == null)
 			{
 				LogError(GAErrorSeverity.Error, "Unable to initialize included icon["+ activePart + "]");
+				downloading = false;
 				return;
 			}
 			loadedIconAssetBundles[activePart - 1] = tempBundle;
@@ -312,6 +313,7 @@ public class GameCore : MonoBehaviour {
 			if (tempBundle == null)
 			{
 				LogError(GAErrorSeverity.Error, "Unable to initialize included set["+ activePart + "]");
+				downloading = false;
 				return;
 			}
 			loadedSetAssetBundles[activePart - 1] = tempBundle;
@@ -340,6 +342,7 @@ public class GameCore : MonoBehaviour {
 				LogError(GAErrorSeverity.Error, "Unable to download icon[" + activePart + "]: " + iconRequest.error);
 				yield break;
 			}
+			loadedIconAssetBundles[activePart - 1] = ((DownloadHandlerAssetBundle)iconRequest.downloadHandler).assetBundle;
 		}
 	}
 
@@ -355,6 +358,8 @@ public class GameCore : MonoBehaviour {
 			}
 			
 			// found a needed set, refresh the bundles
+			loadedSetAssetBundles[activePart - 1] = ((DownloadHandlerAssetBundle)setRequest.downloadHandler).assetBundle;
+			bundleState[activePart - 1] = 2;
 			UpdateBundlesAsync();
 			downloading = false;
 
@@ -369,17 +374,16 @@ public class GameCore : MonoBehaviour {
 	}
 
 	public void PurgeBundleCache() {
-		Caching.ClearCache();
-
 		for(int i = 0; i < gameConfig.ASSET_BUNDLE_SET_NAMES.Length; i++) {
 				if (bundleState[i] == 2) {
 					bundleState[i] = 0;
-					loadedIconAssetBundles[i].Unload(true);
+					loadedIconAssetBundles[i]?.Unload(true);
 					loadedIconAssetBundles[i] = null;
-					loadedSetAssetBundles[i].Unload(true);
+					loadedSetAssetBundles[i]?.Unload(true);
 					loadedSetAssetBundles[i] = null;
 				}
 		}
+		Caching.ClearCache();
 
 
 		AssetBundle tempBundle = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, gameConfig.ASSET_BUNDLE_ICON_NAMES[0]));
@@ -438,7 +442,7 @@ public class GameCore : MonoBehaviour {
 		}
 
 		// Wait for our android back key
-		if (Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape)) {
+		if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			Debug.Log("Back Key detected: " + gameState);
 			switch(gameState) {
 				case 0: // PLAYING_LEVEL

@@ -621,6 +621,7 @@ public class ClassicModeModel : MonoBehaviour {
 				foreach(GameObject tempclassicLevelHolder in gameCore.gameConfig.classicLevelHolders){
 					if(index == 0 && tempclassicLevelHolder.GetComponent<ClassicModeLevelHolder> ().levelModel.masteries [0].completed == false) {
 						index = tempclassicLevelHolder.GetComponent<ClassicModeLevelHolder> ().levelModel.levelIndex;
+						break;
 					}
 				}
 

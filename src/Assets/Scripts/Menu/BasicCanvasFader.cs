@@ -16,11 +16,13 @@ public class BasicCanvasFader : MonoBehaviour
         if (fadingIn)
         {
             fadeIn = true;
+            fadeOut = false;
             currentAlpha = 0;
         }
         else
         {
             fadeOut = true;
+            fadeIn = false;
             currentAlpha = 1f;
         }
 

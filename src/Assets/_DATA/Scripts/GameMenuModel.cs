@@ -688,6 +688,7 @@ public class GameMenuModel : MonoBehaviour {
                     if(lvlIndex == 0 && !holder.GetComponent<GameMenuLevelHolder>().levelModel.masteries[0].completed)
                     {
                         lvlIndex = holder.GetComponent<GameMenuLevelHolder>().levelModel.levelIndex;
+                        break;
                     }
                 }
 
@@ -729,6 +730,7 @@ public class GameMenuModel : MonoBehaviour {
                     if (lvlIndex == 0 && !holder.GetComponent<GameMenuLevelHolder>().levelModel.masteries[0].completed)
                     {
                         lvlIndex = holder.GetComponent<GameMenuLevelHolder>().levelModel.levelIndex;
+                        break;
                     }
                 }
 

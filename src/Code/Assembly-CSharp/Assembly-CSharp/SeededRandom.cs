@@ -55,7 +55,7 @@ public class SeededRandom
 
     private uint gen()
     {
-        return _seed = (_seed * A) % MAX_INT;
+        return _seed = (uint)(((ulong)_seed * A) % MAX_INT);
     }
 
 } // class seededrandom

@@ -245,6 +245,7 @@ public static class SaveLoad
                 newItem.masteriesComplete = new bool[5];
                 GamePersistence.current.logLevelCompletion[i] = newItem;
             }
+            wasFixed = true;
         }
 
         if (wasFixed)

@@ -119,8 +119,6 @@ public class SuperChest : MonoBehaviour
         GamePersistence.current.totalDiamonds += diamondsToAdd;
 
 
-        //---get current date and save it to playpref
-        GamePersistence.current.lastDailyReward = int.Parse(System.DateTime.Now.ToString("yyyyMMdd"));
         SaveLoad.Save();
 
         model.UpdateDiamondDisplay(true);
@@ -144,6 +142,7 @@ public class SuperChest : MonoBehaviour
         coinsText.GetComponent<TextMeshPro>().alpha = val;
         diamondsText.GetComponent<TextMeshPro>().alpha = val;
         coin.GetComponent<SpriteRenderer>().color = new Color(coin.GetComponent<SpriteRenderer>().color.r, coin.GetComponent<SpriteRenderer>().color.g, coin.GetComponent<SpriteRenderer>().color.b, val);
+        diamond.GetComponent<SpriteRenderer>().color = new Color(diamond.GetComponent<SpriteRenderer>().color.r, diamond.GetComponent<SpriteRenderer>().color.g, diamond.GetComponent<SpriteRenderer>().color.b, val);
     }
 
     void ChestFadeComplete()
