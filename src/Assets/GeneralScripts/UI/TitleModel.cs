@@ -37,7 +37,7 @@ public class TitleModel : MonoBehaviour {
 
     public void Reset()
     {
-        background.GetComponent<Renderer>().sharedMaterial = (Material)DgArtManager.GetSceneMaterial(gameCore.GetSceneTexture(gameCore.menuArtIndex), gameCore.menuArtIndex, gameCore.gameConfig.liveEffects[gameCore.menuArtIndex], MaterialType.Live);
+        background.GetComponent<Renderer>().sharedMaterial = DgArtManager.GetSceneMaterial(gameCore.GetSceneTexture(gameCore.menuArtIndex), gameCore.menuArtIndex, gameCore.gameConfig.liveEffects[gameCore.menuArtIndex], MaterialType.Live);
 
         goTitle.GetComponent<Image>().sprite = gameCore.gameConfig.titleGraphic;
 

@@ -119,7 +119,7 @@ public class GalleryModel : MonoBehaviour {
 
 	private void SetBGImage(){
 		this.gameCore.CleanBackground();
-		background.GetComponent<Renderer>().sharedMaterial = (Material)DgArtManager.GetSceneMaterial(gameCore.GetSceneTexture(currentImage), currentImage, gameCore.gameConfig.liveEffects[currentImage], MaterialType.Live);
+		background.GetComponent<Renderer>().sharedMaterial = DgArtManager.GetSceneMaterial(gameCore.GetSceneTexture(currentImage), currentImage, gameCore.gameConfig.liveEffects[currentImage], MaterialType.Live);
 	}
 
 	void Update(){

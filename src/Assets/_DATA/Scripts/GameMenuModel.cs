@@ -173,8 +173,6 @@ public class GameMenuModel : MonoBehaviour {
         {
             for (int i = 0; i < gameCore.gameConfig.levelHolders.Length; i++)
             {
-                holder = gameCore.gameConfig.levelHolders[i];
-
                 if (i == highestAvailable)
                 {
                     gameCore.gameConfig.levelHolders[i].GetComponent<GameMenuLevelHolder>().SetHighestAvailable(true);

@@ -52,7 +52,7 @@ public class ClassicModeLevelDetail : BasicCanvasFader
         tapsAllowed = true;
 
         levelModel = GamePersistence.current.levels[levelIndex];
-        levelSet = Mathf.FloorToInt((float)(levelIndex / 20));
+        levelSet = Mathf.FloorToInt(levelIndex / 20);
 
         goTitle.GetComponent<TextMeshProUGUI>().SetText("Level " + (levelIndex + 1).ToString());
 
