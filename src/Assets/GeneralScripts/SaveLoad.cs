@@ -109,7 +109,7 @@ public static class SaveLoad
 
         if (gameCore.gameConfig.TOTAL_ART_SETS * 20 > GamePersistence.current.levels.Length)
         {
-            Level[] tempLevels = new Level[gameCore.gameConfig.TOTAL_ART_SETS * 20]; ;
+            Level[] tempLevels = new Level[gameCore.gameConfig.TOTAL_ART_SETS * 20];
             for (int i = 0; i < gameCore.gameConfig.TOTAL_ART_SETS * 20; i++)
             {
                 Level tempLevel;
@@ -183,7 +183,7 @@ public static class SaveLoad
         {
             if (50 > GamePersistence.current.logVars.Length)
             {
-                bool[] tempLngPers = new bool[50]; ;
+                bool[] tempLogVars = new bool[50];
                 for (int i = 0; i < 50; i++)
                 {
                     bool isTrue;
@@ -195,9 +195,9 @@ public static class SaveLoad
                     {
                         isTrue = false;
                     }
-                    tempLngPers[i] = isTrue;
+                    tempLogVars[i] = isTrue;
                 }
-                GamePersistence.current.logVars = tempLngPers;
+                GamePersistence.current.logVars = tempLogVars;
                 wasFixed = true;
             }
         }
@@ -215,7 +215,7 @@ public static class SaveLoad
         {
             if (gameCore.gameConfig.TOTAL_ART_SETS * 20 > GamePersistence.current.logLevelCompletion.Length)
             {
-                LevelCompletionLogItem[] tempLvlComp = new LevelCompletionLogItem[gameCore.gameConfig.TOTAL_ART_SETS * 20]; ;
+                LevelCompletionLogItem[] tempLvlComp = new LevelCompletionLogItem[gameCore.gameConfig.TOTAL_ART_SETS * 20];
                 for (int i = 0; i < gameCore.gameConfig.TOTAL_ART_SETS * 20; i++)
                 {
                     LevelCompletionLogItem tempCompletionItem;

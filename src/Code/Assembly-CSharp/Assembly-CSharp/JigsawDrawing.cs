@@ -38,7 +38,7 @@ public static class JigsawDrawing
     static void DrawWuLine(short X0, short Y0, short X1, short Y1, Color BaseColor, short NumLevels, ushort IntensityBits)
     {
         ushort IntensityShift, ErrorAdj, ErrorAcc;
-        ushort ErrorAccTemp, Weighting;
+        ushort ErrorAccTemp, WeightingComplementMask;
         short DeltaX, DeltaY, Temp, XDir;
 
         if (Y0 > Y1)
@@ -108,7 +108,7 @@ public static class JigsawDrawing
          * Mask used to flip all bits in an intensity weighting, producing the
          * result (1 - intensity weighting)
          */
-        Weighting = (ushort)(NumLevels - 1);
+        WeightingComplementMask = (ushort)(NumLevels - 1);
 
         // Is this an X-major or Y-major line?
         if (DeltaY > DeltaX)
@@ -135,11 +135,11 @@ public static class JigsawDrawing
                  * intensity weighting for this pixel, and the complement of the
                  * weighting for the paired pixel.
                  */
-                ushort _s = (ushort)(ErrorAcc >> IntensityShift);
+                ushort Weighting = (ushort)(ErrorAcc >> IntensityShift);
 
 
-                target.SetPixel(X0, Y0, new Color(_s / 100, _s / 100, _s / 100));
-                target.SetPixel(X0 + XDir, Y0, new Color((_s ^ Weighting) / 100, (_s ^ Weighting) / 100, (_s ^ Weighting) / 100));
+                target.SetPixel(X0, Y0, new Color(Weighting / 100, Weighting / 100, Weighting / 100));
+                target.SetPixel(X0 + XDir, Y0, new Color((Weighting ^ WeightingComplementMask) / 100, (Weighting ^ WeightingComplementMask) / 100, (Weighting ^ WeightingComplementMask) / 100));
             }
             /*
              * Draw the final pixel, which is always exactly intersected by the line
@@ -170,9 +170,9 @@ public static class JigsawDrawing
              * intensity weighting for this pixel, and the complement of the
              * weighting for the paired pixel.
              */
-            ushort _t = (ushort)(ErrorAcc >> IntensityShift);
-            target.SetPixel(X0, Y0, new Color(0.5f + _t, 0.5f + _t, 0.5f + _t));
-            target.SetPixel(X0, Y0 + 1, new Color(0.5f + (_t ^ Weighting), 0.5f + (_t ^ Weighting), 0.5f + (_t ^ Weighting)));
+            ushort Weighting = (ushort)(ErrorAcc >> IntensityShift);
+            target.SetPixel(X0, Y0, new Color(0.5f + Weighting, 0.5f + Weighting, 0.5f + Weighting));
+            target.SetPixel(X0, Y0 + 1, new Color(0.5f + (Weighting ^ WeightingComplementMask), 0.5f + (Weighting ^ WeightingComplementMask), 0.5f + (Weighting ^ WeightingComplementMask)));
 
         }
         // Draw the final pixel, which is always exactly intersected by the line

@@ -9,7 +9,7 @@ public class JigsawGrid
     public float ImageWidth;
     public float ImageHeight;
 
-    public JigsawGrid(int pieceWidth, int pieceHeight, float imageWidth, float imageHeight, float rotation = (2f / 5f), float displacement = (1f / 10f), uint seed = 0)
+    public JigsawGrid(int pieceColumns, int pieceRows, float imageWidth, float imageHeight, float rotation = (2f / 5f), float displacement = (1f / 10f), uint seed = 0)
     {
         while (seed == 0)
         {
@@ -23,11 +23,11 @@ public class JigsawGrid
         Points = new List<JigsawGridPoint>();
         Pieces = new List<JigsawPiece>();
 
-        int pointColumns = pieceWidth + 1;
-        int pointRows = pieceHeight + 1;
+        int pointColumns = pieceColumns + 1;
+        int pointRows = pieceRows + 1;
 
-        float pieceRatioWidth = ImageWidth / pieceWidth;
-        float pieceRatioHeight = ImageHeight / pieceHeight;
+        float pieceRatioWidth = ImageWidth / pieceColumns;
+        float pieceRatioHeight = ImageHeight / pieceRows;
 
         float plugSize = Mathf.Min(pieceRatioWidth, pieceRatioHeight) / 5.0f;
 
@@ -204,7 +204,7 @@ public class JigsawPlug
         float heightLength = length * 1.5f;
         float controlLength = 0.40f;
         float halfLength = length / 2.0f;
-        float quoteLength = length / 4.0f;
+        float quarterLength = length / 4.0f;
 
         Vector2 e1 = new Vector2(-halfLength, 0f);
         Vector2 e2 = new Vector2(-halfLength, heightLength * controlLength);
@@ -224,16 +224,16 @@ public class JigsawPlug
             e5.y *= -1;
         }
 
-        e1 = tfp(e1, median, baseAngle);
-        e2 = tfp(e2, median, baseAngle);
-        e3 = tfp(e3, median, baseAngle);
-        e4 = tfp(e4, median, baseAngle);
-        e5 = tfp(e5, median, baseAngle);
+        e1 = transformPoint(e1, median, baseAngle);
+        e2 = transformPoint(e2, median, baseAngle);
+        e3 = transformPoint(e3, median, baseAngle);
+        e4 = transformPoint(e4, median, baseAngle);
+        e5 = transformPoint(e5, median, baseAngle);
 
-        c1 = new CubicBezier(e1, e2, new Vector2(-halfLength + quoteLength, 0f), new Vector2(-halfLength + quoteLength, heightLength * controlLength - quoteLength));
-        c2 = new CubicBezier(e2, e3, new Vector2(-halfLength - quoteLength, heightLength * controlLength + quoteLength), new Vector2(-halfLength - quoteLength, heightLength));
-        c3 = new CubicBezier(e3, e4, new Vector2(halfLength + quoteLength, heightLength), new Vector2(halfLength + quoteLength, heightLength * controlLength + quoteLength));
-        c4 = new CubicBezier(e4, e5, new Vector2(halfLength - quoteLength, heightLength * controlLength - quoteLength), new Vector2(halfLength - quoteLength, 0));
+        c1 = new CubicBezier(e1, e2, new Vector2(-halfLength + quarterLength, 0f), new Vector2(-halfLength + quarterLength, heightLength * controlLength - quarterLength));
+        c2 = new CubicBezier(e2, e3, new Vector2(-halfLength - quarterLength, heightLength * controlLength + quarterLength), new Vector2(-halfLength - quarterLength, heightLength));
+        c3 = new CubicBezier(e3, e4, new Vector2(halfLength + quarterLength, heightLength), new Vector2(halfLength + quarterLength, heightLength * controlLength + quarterLength));
+        c4 = new CubicBezier(e4, e5, new Vector2(halfLength - quarterLength, heightLength * controlLength - quarterLength), new Vector2(halfLength - quarterLength, 0));
 
         if (direction < 0)
         {
@@ -247,14 +247,14 @@ public class JigsawPlug
             c4.cp2.y *= -1f;
         }
 
-        c1.cp1 = tfp(c1.cp1, median, baseAngle);
-        c1.cp2 = tfp(c1.cp2, median, baseAngle);
-        c2.cp1 = tfp(c2.cp1, median, baseAngle);
-        c2.cp2 = tfp(c2.cp2, median, baseAngle);
-        c3.cp1 = tfp(c3.cp1, median, baseAngle);
-        c3.cp2 = tfp(c3.cp2, median, baseAngle);
-        c4.cp1 = tfp(c4.cp1, median, baseAngle);
-        c4.cp2 = tfp(c4.cp2, median, baseAngle);
+        c1.cp1 = transformPoint(c1.cp1, median, baseAngle);
+        c1.cp2 = transformPoint(c1.cp2, median, baseAngle);
+        c2.cp1 = transformPoint(c2.cp1, median, baseAngle);
+        c2.cp2 = transformPoint(c2.cp2, median, baseAngle);
+        c3.cp1 = transformPoint(c3.cp1, median, baseAngle);
+        c3.cp2 = transformPoint(c3.cp2, median, baseAngle);
+        c4.cp1 = transformPoint(c4.cp1, median, baseAngle);
+        c4.cp2 = transformPoint(c4.cp2, median, baseAngle);
     }
 
     public Vector2 lerp(float pos)
@@ -266,13 +266,13 @@ public class JigsawPlug
 
     }
 
-    private Vector2 tfp(Vector2 point, Vector2 t, float r)
+    private Vector2 transformPoint(Vector2 point, Vector2 origin, float angle)
     {
         float magnitude = point.magnitude;
         float baseAngle = Mathf.Atan2(point.y, point.x);
 
-        point.x = t.x + (Mathf.Cos(r + baseAngle) * magnitude);
-        point.y = t.y + (Mathf.Sin(r + baseAngle) * magnitude);
+        point.x = origin.x + (Mathf.Cos(angle + baseAngle) * magnitude);
+        point.y = origin.y + (Mathf.Sin(angle + baseAngle) * magnitude);
         return point;
     }
 }
