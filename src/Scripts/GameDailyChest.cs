@@ -58,7 +58,7 @@ public class GameDailyChest : BasicCanvasFader {
 	
 	
 	public void ClickOpenChest() {
-		model.gameCore.PlaySound(11);
+		model.gameCore.PlaySound(GameCore.SOUND_TAP2);
 		ShakeGameObject(goChest, 3.0f, 1.0f, true);
 		panelWaiting.SetActive(false);
 		panelExplanation.SetActive(false);

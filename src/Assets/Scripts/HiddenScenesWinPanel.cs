@@ -217,7 +217,7 @@ public class HiddenScenesWinPanel : BasicCanvasFader
 
 				if (textFadeStep < 7)
 				{
-					model.gameCore.PlaySound(13);
+					model.gameCore.PlaySound(GameCore.SOUND_TAP4);
 				}
 
 				if (textFadeStep > 7)

@@ -78,7 +78,7 @@ public class MapLock : MonoBehaviour
         wasShaking = false;
         shaking = false;
         lockImage.GetComponent<SpriteRenderer>().sprite = lockOpened;
-        model.gameCore.PlaySound(16);
+        model.gameCore.PlaySound(GameCore.SOUND_UNLOCK);
         starParticles.Stop();
         starParticles.gameObject.SetActive(false);
         allowClicks = false;

@@ -87,7 +87,7 @@ public class SuperChest : MonoBehaviour
         shaking = false;
 
         chestImage.GetComponent<SpriteRenderer>().sprite = chestOpened;
-        model.gameCore.PlaySound(6);
+        model.gameCore.PlaySound(GameCore.SOUND_WIN_BIG);
 
         // reset particles
         starParticles.Stop();

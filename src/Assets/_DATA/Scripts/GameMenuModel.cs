@@ -232,11 +232,11 @@ public class GameMenuModel : MonoBehaviour {
         {
             if(coinsIncreased)
             {
-                gameCore.PlaySound(1);
+                gameCore.PlaySound(GameCore.SOUND_TREASURE);
             }
             else
             {
-                gameCore.PlaySound(2);
+                gameCore.PlaySound(GameCore.SOUND_SPEND);
             }
         }
     }
@@ -258,7 +258,7 @@ public class GameMenuModel : MonoBehaviour {
 
         if (playSound)
         {
-            gameCore.PlaySound(8);
+            gameCore.PlaySound(GameCore.SOUND_DIAMOND);
         }
     }
 
@@ -297,7 +297,7 @@ public class GameMenuModel : MonoBehaviour {
 
         if (playSound)
         {
-            gameCore.PlaySound(4);
+            gameCore.PlaySound(GameCore.SOUND_WOOSH);
         }
     }    
 
@@ -305,7 +305,7 @@ public class GameMenuModel : MonoBehaviour {
     {
         if(gameActive)
         {
-            gameCore.PlaySound(10);
+            gameCore.PlaySound(GameCore.SOUND_TAP1);
             gameCore.BackToTitleScreen(false);
 
             gameCore.gameState = GameSettings.GAME_STATE_MAIN_MENU;
@@ -324,7 +324,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClosePauseMenu()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
         goPausePanel.FadePanel(false);
         gameActive = true;
         gameCore.gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
@@ -336,7 +336,7 @@ public class GameMenuModel : MonoBehaviour {
 
         if(gameActive)
         {
-            gameCore.PlaySound(10);
+            gameCore.PlaySound(GameCore.SOUND_TAP1);
 
             gameActive = false;
             goDetailPanel.InitLevelDetail(level.levelModel.levelIndex);
@@ -347,7 +347,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickPlayLevel(int levelIndex, int mastery)
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = true;
         gameCore.PlayLevel(levelIndex, mastery, false);
@@ -355,7 +355,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void CloseLevelDetail()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         goDetailPanel.FadePanel(false);
         gameActive = true;
@@ -369,7 +369,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void CloseMessagePanel()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         goMessagePanel.FadePanel(false);
         gameActive = true;
@@ -378,7 +378,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void CloseDailyChest()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         goDailyChest.FadePanel(false);
         gameActive = true;
@@ -392,7 +392,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void NeedDiamonds()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = false;
         gameCore.OpenShop();
@@ -402,7 +402,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickOpenShop()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = false;
         gameCore.OpenShop();
@@ -411,7 +411,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ShopClosed()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = true;
         gameCore.gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
@@ -421,7 +421,7 @@ public class GameMenuModel : MonoBehaviour {
     {
         if(gameActive)
         {
-            gameCore.PlaySound(10);
+            gameCore.PlaySound(GameCore.SOUND_TAP1);
             gameCore.OpenGallery();
 
             if(goDetailPanel.gameObject.activeSelf)
@@ -477,7 +477,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickCloseReviewRequestPanel()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         goReviewRequestPanel.FadePanel(false);
         gameActive = true;
@@ -486,7 +486,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickLike()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         Application.OpenURL("https://www.facebook.com/ExampleGamePage/");
     }
@@ -495,7 +495,7 @@ public class GameMenuModel : MonoBehaviour {
     {
         if(gameActive)
         {
-            gameCore.PlaySound(10);
+            gameCore.PlaySound(GameCore.SOUND_TAP1);
 
             int currentStarCount = gameCore.GetStarCountInMap(lockIndex);
 
@@ -516,7 +516,7 @@ public class GameMenuModel : MonoBehaviour {
     public void ClickUnlockMapLock(int lockIndex)
     {
         gameActive = true;
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         Debug.Log("Set map unlocked: " + (lockIndex - 1));
         GamePersistence.current.mapsUnlocked[lockIndex - 1] = true;
@@ -532,7 +532,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickCloseMapLockDialog()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = true;
         goMapLockedPanel.FadePanel(false);
@@ -543,7 +543,7 @@ public class GameMenuModel : MonoBehaviour {
     {
         if(gameActive)
         {
-            gameCore.PlaySound(10);
+            gameCore.PlaySound(GameCore.SOUND_TAP1);
 
             int currentStarCount = gameCore.GetStarCountInMap(chestIndex);
 
@@ -563,7 +563,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickUnlockSuperChest(int chestIndex)
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = true;
 
@@ -575,7 +575,7 @@ public class GameMenuModel : MonoBehaviour {
 
     public void ClickCloseSuperChestDialog()
     {
-        gameCore.PlaySound(10);
+        gameCore.PlaySound(GameCore.SOUND_TAP1);
 
         gameActive = true;
         goSuperChestPanel.FadePanel(false);
