@@ -9,7 +9,7 @@ using UnityEngine.Networking;
 public class GameCore : MonoBehaviour {
 
 	// State of the game
-	public int gameState = 10;
+	public int gameState = GameSettings.GAME_STATE_MAIN_MENU;
 
 	// the current map
 	public int currentMap = 1;
@@ -445,53 +445,53 @@ public class GameCore : MonoBehaviour {
 		if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			Debug.Log("Back Key detected: " + gameState);
 			switch(gameState) {
-				case 0: // PLAYING_LEVEL
+				case GameSettings.GAME_STATE_PLAYING_ENGINE:
 					modelHiddenScenes.ClickPause();
 					break;
-				case 1: // PLAYING_LEVEL_PAUSED
+				case GameSettings.GAME_STATE_PLAYING_PAUSED:
 					modelHiddenScenes.ClickClosePauseMenu();
 					break;
-				case 16: // CLASSIC_PLAYING_LEVEL
+				case GameSettings.GAME_STATE_PLAYING_TUTORIAL:
 					break;
-				case 9: // FULL_GALLERY_PANEL_SHOWN
+				case GameSettings.GAME_STATE_GALLERY_SELECT:
 					modelGallery.ClickCloseGalleryView();
 					break;
-				case 8: // GALLERY_PANEL_SHOWN
+				case GameSettings.GAME_STATE_GALLERY:
 					modelGallery.ClickBackToMap();
 					break;
-				case 5: // DAILY_CHEST_SHOWN
+				case GameSettings.GAME_STATE_LEVEL_SELECT_DAILY_CHEST:
 					modelMenu.CloseDailyChest();
 					break;
-				case 7: // MESSAGE_PANEL_SHOWN
+				case GameSettings.GAME_STATE_LEVEL_SELECT_GENERAL_MESSAGE:
 					modelMenu.CloseMessagePanel();
 					break;
-				case 4: // LEVEL_DETAIL_SHOWN
+				case GameSettings.GAME_STATE_LEVEL_SELECT_LEVEL_DETAIL:
 					modelMenu.CloseLevelDetail();
 					break;
-				case 3: // LEVEL_FAILED_POPUP
+				case GameSettings.GAME_STATE_LEVEL_SELECT_PAUSED:
 					modelMenu.ClosePauseMenu();
 					break;
-				case 6: // SHOP_PANEL_SHOWN
+				case GameSettings.GAME_STATE_LEVEL_SELECT_SHOP:
 					ClickCloseShop();
 					break;
-				case 11: // MAP_LOCK_DIALOG
+				case GameSettings.GAME_STATE_LEVEL_SELECT_MAP_UNLOCK:
 					modelMenu.ClickCloseMapLockDialog();
 					break;
-				case 12: // STAR_CHEST_DIALOG
+				case GameSettings.GAME_STATE_LEVEL_SELECT_SUPER_CHEST:
 					modelMenu.ClickCloseSuperChestDialog();
 					break;
-				case 13: // REVIEW_REQUEST
+				case GameSettings.GAME_STATE_LEVEL_SELECT_REVIEW_REQUEST:
 					modelMenu.ClickCloseReviewRequestPanel();
 					break;
-				case 2: // MAP_SHOWN
+				case GameSettings.GAME_STATE_LEVEL_SELECT:
 					BackToTitleScreen(false);
-					gameState = 10;
+					gameState = GameSettings.GAME_STATE_MAIN_MENU;
 					break;
-				case 19: // CLASSIC_STEP_FIRST
-				case 20: // CLASSIC_STEP_SECOND
-				case 21: // CLASSIC_STEP_THIRD
+				case GameSettings.GAME_STATE_CLASSIC_MODE_STEP_1:
+				case GameSettings.GAME_STATE_CLASSIC_MODE_STEP_2:
+				case GameSettings.GAME_STATE_CLASSIC_MODE_STEP_3:
 					modelClassicMode.ClickBackToMenu();
-					gameState = 10;
+					gameState = GameSettings.GAME_STATE_MAIN_MENU;
 					break;
 				default: // TITLE, nothing to handle
 					break;
@@ -547,7 +547,7 @@ public class GameCore : MonoBehaviour {
 		goMapCanvas.GetComponent<BasicCanvasFader>().FadePanel(true);
 		gameConfig.ShowMap();
 
-		gameState = 2;
+		gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
 
 		if (GamePersistence.current.lastDailyReward < Int32.Parse(DateTime.Now.ToString("yyyyMMdd"))) {
 			modelMenu.ShowDailyChest();
@@ -584,7 +584,7 @@ public class GameCore : MonoBehaviour {
 		gameConfig.HideMap();
 		goGalleryCanvas.GetComponent<BasicCanvasFader>().FadePanel(true);
 
-		gameState = 8;
+		gameState = GameSettings.GAME_STATE_GALLERY;
 
 		background.SetActive(true);
 
@@ -605,7 +605,7 @@ public class GameCore : MonoBehaviour {
 			modelMenu.UpdateCoinDisplay(false, false);
 			goMapCanvas.GetComponent<BasicCanvasFader>().FadePanel(true);
 			gameConfig.ShowMap();
-			gameState = 2;
+			gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
 		}
 		else {
 			modelClassicMode.UpdateCoinDisplay(false, false);
@@ -614,14 +614,14 @@ public class GameCore : MonoBehaviour {
 			background.SetActive(false);
 			switch(modelClassicMode.currentStep) {
 				case 1:
-					gameState = 20;
+					gameState = GameSettings.GAME_STATE_CLASSIC_MODE_STEP_2;
 					break;
 				case 2:
-					gameState = 21;
+					gameState = GameSettings.GAME_STATE_CLASSIC_MODE_STEP_3;
 					gameConfig.ShowClassicLevelSelection(true);
 					break;
 				default:
-					gameState = 19;
+					gameState = GameSettings.GAME_STATE_CLASSIC_MODE_STEP_1;
 					break;
 			}
 		}
@@ -638,7 +638,7 @@ public class GameCore : MonoBehaviour {
 		gameConfig.ShowWoodBackground(false);
 
 		background.SetActive(true);
-		gameState = 8;
+		gameState = GameSettings.GAME_STATE_GALLERY;
 
 		if (goShop.gameObject.activeSelf) {
 			goShop.FadePanel(false);
@@ -734,14 +734,14 @@ public class GameCore : MonoBehaviour {
 				modelMenu.goMessagePanel.FadePanel(true);
 				GamePersistence.current.backToMapTutorialShown = true;
 				SaveLoad.Save();
-				gameState = 7;
+				gameState = GameSettings.GAME_STATE_LEVEL_SELECT_GENERAL_MESSAGE;
 			}
 			else if (GamePersistence.current.levelsCompleted >= 10 && !GamePersistence.current.reviewAsked)
 			{
 				modelMenu.goReviewRequestPanel.FadePanel(true);
 				GamePersistence.current.reviewAsked = true;
 				SaveLoad.Save();
-				gameState = 13;
+				gameState = GameSettings.GAME_STATE_LEVEL_SELECT_REVIEW_REQUEST;
 			}
 			else if (GamePersistence.current.levelsCompleted >= 3 && !GamePersistence.current.buttonGalleryRevealed)
 			{
@@ -750,7 +750,7 @@ public class GameCore : MonoBehaviour {
 				modelMenu.buttonGallery.SetActive(true);
 				GamePersistence.current.buttonGalleryRevealed = true;
 				SaveLoad.Save();
-				gameState = 7;
+				gameState = GameSettings.GAME_STATE_LEVEL_SELECT_GENERAL_MESSAGE;
 			}
 			else if (GamePersistence.current.levelsCompleted >= 15 && !GamePersistence.current.buttonShopRevealed)
 			{
@@ -759,7 +759,7 @@ public class GameCore : MonoBehaviour {
 				modelMenu.buttonShop.SetActive(true);
 				GamePersistence.current.buttonShopRevealed = true;
 				SaveLoad.Save();
-				gameState = 7;
+				gameState = GameSettings.GAME_STATE_LEVEL_SELECT_GENERAL_MESSAGE;
 			}
 			else if (GamePersistence.current.levelsCompleted >= 20 && !GamePersistence.current.buttonFacebookRevealed)
 			{
@@ -768,14 +768,14 @@ public class GameCore : MonoBehaviour {
 				modelMenu.buttonFacebook.SetActive(true);
 				GamePersistence.current.buttonFacebookRevealed = true;
 				SaveLoad.Save();
-				gameState = 7;
+				gameState = GameSettings.GAME_STATE_LEVEL_SELECT_GENERAL_MESSAGE;
 			}
 			else if (GamePersistence.current.levelsCompleted >= 30 && !GamePersistence.current.secondReviewAsked)
 			{
 				modelMenu.goReviewRequestPanel.FadePanel(true);
 				GamePersistence.current.secondReviewAsked = true;
 				SaveLoad.Save();
-				gameState = 13;
+				gameState = GameSettings.GAME_STATE_LEVEL_SELECT_REVIEW_REQUEST;
 			}
 		}
 
@@ -811,7 +811,7 @@ public class GameCore : MonoBehaviour {
 	}
 
 	public void BackToTitleScreen(bool fromClassic) {
-		gameState = 10;
+		gameState = GameSettings.GAME_STATE_MAIN_MENU;
 
 		if (fromClassic) {
 			goClassicCanvas.GetComponent<BasicCanvasFader>().FadePanel(false);
@@ -994,7 +994,7 @@ public class GameCore : MonoBehaviour {
 		goShop.Init();
 		goShop.InitPanel(false);
 		goShop.FadePanel(true);
-		gameState = 6;
+		gameState = GameSettings.GAME_STATE_LEVEL_SELECT_SHOP;
 	}
 
 	public void NeedDiamonds() {
@@ -1002,7 +1002,7 @@ public class GameCore : MonoBehaviour {
 		goShop.Init();
 		goShop.InitPanel(true);
 		goShop.FadePanel(true);
-		gameState = 6;
+		gameState = GameSettings.GAME_STATE_LEVEL_SELECT_SHOP;
 	}
 
 	public void OpenShop() {
@@ -1010,7 +1010,7 @@ public class GameCore : MonoBehaviour {
 		goShop.Init();
 		goShop.InitPanel(true);
 		goShop.FadePanel(true);
-		gameState = 6;
+		gameState = GameSettings.GAME_STATE_LEVEL_SELECT_SHOP;
 	}
 
 	public void ClickCloseShop() {
@@ -1114,7 +1114,7 @@ public class GameCore : MonoBehaviour {
 		goShopCanvas.SetActive(false);
 		if (fromMap) {
 			modelMenu.gameActive = true;
-			gameState = 2;
+			gameState = GameSettings.GAME_STATE_LEVEL_SELECT;
 		}
 		else {
 			modelClassicMode.ShopClosed();
