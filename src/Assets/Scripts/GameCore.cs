@@ -169,7 +169,7 @@ public class GameCore : MonoBehaviour {
 
 		bundleState = new int[gameConfig.ASSET_BUNDLE_SET_NAMES.Length];
 		for (int i = 0; i < gameConfig.ASSET_BUNDLE_SET_NAMES.Length; i++) {
-			bundleState[i] = 0;
+			bundleState[i] = GameSettings.BUNDLE_STATE_NOT_LOADED;
 		}
 
 		loadedSetAssetBundles = new AssetBundle[gameConfig.ASSET_BUNDLE_SET_NAMES.Length];
@@ -190,7 +190,7 @@ public class GameCore : MonoBehaviour {
 			return;
 		}
 		loadedSetAssetBundles[0] = tempBundle;
-		bundleState[0] = 2;
+		bundleState[0] = GameSettings.BUNDLE_STATE_LOADED;
 		
 		// turn off/on the cameras
 		cameraEngine.enabled = false;
@@ -260,7 +260,7 @@ public class GameCore : MonoBehaviour {
 							}
 							else {
 								loadedSetAssetBundles[i] = ((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle;
-								bundleState[i] = 2;
+								bundleState[i] = GameSettings.BUNDLE_STATE_LOADED;
 							}
 						}
 					}
@@ -288,7 +288,7 @@ public class GameCore : MonoBehaviour {
 				{
 					loadedSetAssetBundles[i] = tempBundle;
 				}
-				bundleState[i] = 2;
+				bundleState[i] = GameSettings.BUNDLE_STATE_LOADED;
 			}
 		}
 
@@ -317,7 +317,7 @@ public class GameCore : MonoBehaviour {
 				return;
 			}
 			loadedSetAssetBundles[activePart - 1] = tempBundle;
-			bundleState[activePart - 1] = 2;
+			bundleState[activePart - 1] = GameSettings.BUNDLE_STATE_LOADED;
 
 			downloading = false;
 			if (modelMenu.goLoadingPanel.gameObject.activeSelf) {
@@ -330,7 +330,7 @@ public class GameCore : MonoBehaviour {
 		// start the update in motion
 		StartCoroutine(GetAssetBundleIcon(ASSET_BUNDLE_ROOT + gameConfig.ASSET_BUNDLE_ICON_NAMES[activePart - 1], Hash128.Parse(gameConfig.ASSET_BUNDLE_ICON_HASH[activePart - 1]), activePart));
 		StartCoroutine(GetAssetBundleSet(ASSET_BUNDLE_ROOT + gameConfig.ASSET_BUNDLE_SET_NAMES[activePart - 1], Hash128.Parse(gameConfig.ASSET_BUNDLE_SET_HASH[activePart - 1]), activePart));
-		bundleState[activePart - 1] = 1;
+		bundleState[activePart - 1] = GameSettings.BUNDLE_STATE_LOADING;
 	}
 
 	IEnumerator GetAssetBundleIcon(string bundle, Hash128 hash, int activePart) {
@@ -359,7 +359,7 @@ public class GameCore : MonoBehaviour {
 			
 			// found a needed set, refresh the bundles
 			loadedSetAssetBundles[activePart - 1] = ((DownloadHandlerAssetBundle)setRequest.downloadHandler).assetBundle;
-			bundleState[activePart - 1] = 2;
+			bundleState[activePart - 1] = GameSettings.BUNDLE_STATE_LOADED;
 			UpdateBundlesAsync();
 			downloading = false;
 
@@ -375,8 +375,8 @@ public class GameCore : MonoBehaviour {
 
 	public void PurgeBundleCache() {
 		for(int i = 0; i < gameConfig.ASSET_BUNDLE_SET_NAMES.Length; i++) {
-				if (bundleState[i] == 2) {
-					bundleState[i] = 0;
+				if (bundleState[i] == GameSettings.BUNDLE_STATE_LOADED) {
+					bundleState[i] = GameSettings.BUNDLE_STATE_NOT_LOADED;
 					loadedIconAssetBundles[i]?.Unload(true);
 					loadedIconAssetBundles[i] = null;
 					loadedSetAssetBundles[i]?.Unload(true);
@@ -397,7 +397,7 @@ public class GameCore : MonoBehaviour {
 		{
 			loadedSetAssetBundles[0] = tempBundle;
 		}
-		bundleState[0] = 2;
+		bundleState[0] = GameSettings.BUNDLE_STATE_LOADED;
 		
 		modelMenu.UpdateMaps();
 	}

@@ -20,7 +20,7 @@ public class MapNotLoadedPanel : BasicCanvasFader
 
         disabledPanel.SetActive(false);
 
-        if (model.gameCore.bundleState[activePart - 1] == 2)
+        if (model.gameCore.bundleState[activePart - 1] == GameSettings.BUNDLE_STATE_LOADED)
         {
             //already loaded, close.
             if (gameObject.activeSelf)
@@ -31,7 +31,7 @@ public class MapNotLoadedPanel : BasicCanvasFader
             if (!gameObject.activeSelf)
                 FadePanel(true);
 
-            if (model.gameCore.bundleState[activePart - 1] == 0)
+            if (model.gameCore.bundleState[activePart - 1] == GameSettings.BUNDLE_STATE_NOT_LOADED)
             {
                 int starCount = model.gameCore.GetStarCountInMap(activePart - 1);
                 Debug.Log("MapNotLoadedPanel:  numStars " + starCount + " unlocked: " + GamePersistence.current.mapsUnlocked[part - 2]);

@@ -271,7 +271,7 @@ public class BaseGameConfig : MonoBehaviour
 
             bundleIndex = (Mathf.FloorToInt(i / 20));
 
-            if (gameCore.bundleState[bundleIndex] == 2)
+            if (gameCore.bundleState[bundleIndex] == GameSettings.BUNDLE_STATE_LOADED)
             {
                 go.GetComponent<ClassicModeLevelHolder>().Init(GamePersistence.current.levels[i], gameCore.modelClassicMode);
             }

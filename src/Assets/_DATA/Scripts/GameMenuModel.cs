@@ -123,7 +123,7 @@ public class GameMenuModel : MonoBehaviour {
 
         for(int i = 0; i < gameCore.bundleState.Length; i++)
         {
-            if(gameCore.bundleState[i] == 2)
+            if(gameCore.bundleState[i] == GameSettings.BUNDLE_STATE_LOADED)
             {
                 gameCore.gameConfig.levelMaps[i].GetComponent<Renderer>().material.shader = Shader.Find("Sprites/Default");
             }
@@ -147,7 +147,7 @@ public class GameMenuModel : MonoBehaviour {
             holder = gameCore.gameConfig.levelHolders[i];
             int mapIndex = Mathf.FloorToInt(i / 20);
                         
-            if(gameCore.bundleState[mapIndex] == 2)
+            if(gameCore.bundleState[mapIndex] == GameSettings.BUNDLE_STATE_LOADED)
             {
                 holder.GetComponent<GameMenuLevelHolder>().Init(GamePersistence.current.levels[i], this);
 

@@ -68,7 +68,7 @@ public class ClassicModeLevelDetail : BasicCanvasFader
             panelPurchase.SetActive(false);
             panelDownload.SetActive(false);
             
-            if (model.gameCore.bundleState[levelSet] == 2)
+            if (model.gameCore.bundleState[levelSet] == GameSettings.BUNDLE_STATE_LOADED)
             {
                 //the level has been downloaded
                 if (levelModel.locked)
@@ -163,7 +163,7 @@ public class ClassicModeLevelDetail : BasicCanvasFader
                 subPanelDownload.SetActive(false);
                 subPanelDownloading.SetActive(false);
 
-                if (model.gameCore.bundleState[levelSet] == 0)
+                if (model.gameCore.bundleState[levelSet] == GameSettings.BUNDLE_STATE_NOT_LOADED)
                 {
                     //show the option the download
                     subPanelDownload.SetActive(true);
