@@ -501,11 +501,11 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 			gameCore.PlaySound (SoundsScenes.FX_SUCCESS);
 
 			if (currentMastery < 4) {
-				score += 50;
+				score += GameSettings.BASE_SWAP_SCORE;
 			} else if (currentMastery == 4) {
-				score += 100;
+				score += GameSettings.BASE_FLIP_SCORE;
 			} else if (currentMastery == 5) {
-				score += 150;
+				score += GameSettings.BASE_ROTATE_SCORE;
 			}
 				
 			paricleCoinFirework.Play ();
@@ -521,7 +521,7 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 			if (matches.Count >= 3) {
 				AddGameText (GameTextType.Fast, 0);
 				gameCore.PlaySound (SoundsScenes.FX_SUCCESSBONUS);
-				score += Mathf.RoundToInt((200f * GameSettings.MASTERY_MULTIPLIERS[currentMastery]));
+				score += Mathf.RoundToInt((GameSettings.BASE_SPEED_MATCH_SCORE * GameSettings.MASTERY_MULTIPLIERS[currentMastery]));
 				matches.Clear ();
 			}
 
@@ -529,7 +529,7 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 			matchesInARow++;
 
 			if (matchesInARow >= 4) {
-				score += Mathf.RoundToInt ((matchesInARow * 100) * GameSettings.MASTERY_MULTIPLIERS [currentMastery]);
+				score += Mathf.RoundToInt ((matchesInARow * GameSettings.BASE_STREAK_SCORE) * GameSettings.MASTERY_MULTIPLIERS [currentMastery]);
 				AddGameText (GameTextType.Streak, matchesInARow);
 				gameCore.PlaySound (SoundsScenes.FX_SUCCESSBONUS);
 			}

@@ -43,15 +43,15 @@ public class HiddenScenesWinPanel : BasicCanvasFader
 		goNoHintsBonusValue.GetComponent<TextMeshProUGUI>().SetText("0");
 		if (model.totalHintsUsed == 0)
 		{
-			originalScore += 1000;
-			goNoHintsBonusValue.GetComponent<TextMeshProUGUI>().SetText((1000).ToString());
+			originalScore += GameSettings.BONUS_NO_HINTS_USED;
+			goNoHintsBonusValue.GetComponent<TextMeshProUGUI>().SetText(GameSettings.BONUS_NO_HINTS_USED.ToString());
 		}
 
 		goPerfectGameBonusValue.GetComponent<TextMeshProUGUI>().SetText("0");
 		if (model.perfectGame)
 		{
-			originalScore += 3000;
-			goPerfectGameBonusValue.GetComponent<TextMeshProUGUI>().SetText((3000).ToString());
+			originalScore += GameSettings.BONUS_PERFECT_GAME;
+			goPerfectGameBonusValue.GetComponent<TextMeshProUGUI>().SetText(GameSettings.BONUS_PERFECT_GAME.ToString());
 		}
 
 		goStarBonusValue.GetComponent<TextMeshProUGUI>().SetText(GameSettings.MASTERY_MULTIPLIERS[model.currentMastery] + "x");

@@ -39,14 +39,14 @@ public class MapLock : MonoBehaviour
         }
         else
         {
-            lockText.GetComponent<TextMeshPro>().SetText(starCount + " / " + 40);
+            lockText.GetComponent<TextMeshPro>().SetText(starCount + " / " + GameSettings.GAME_STARS_PER_MAP_LOCK);
 
             //set up progress bar
             progressPanel.SetActive(true);
             allowClicks = true;
             starParticles.gameObject.SetActive(false);
             
-            float progress = (float)starCount / 40f;
+            float progress = (float)starCount / GameSettings.GAME_STARS_PER_MAP_LOCK;
             if (progress > 1)
                 progress = 1;
 

@@ -18,11 +18,11 @@ public class MapLockedPanel : BasicCanvasFader
 
         int starCount = model.gameCore.GetStarCountInMap(index);
 
-        if (starCount < 40)
+        if (starCount < GameSettings.GAME_STARS_PER_MAP_LOCK)
         {
             lockedPanel.SetActive(true);
             readyToUnlockPanel.SetActive(false);
-            textLocked.GetComponent<TextMeshProUGUI>().SetText("You need to collect " + (40 - starCount) + " more stars on this map to unlock the gate!");
+            textLocked.GetComponent<TextMeshProUGUI>().SetText("You need to collect " + (GameSettings.GAME_STARS_PER_MAP_LOCK - starCount) + " more stars on this map to unlock the gate!");
             return;
         }
 

@@ -35,7 +35,7 @@ public class MapNotLoadedPanel : BasicCanvasFader
             {
                 int starCount = model.gameCore.GetStarCountInMap(activePart - 1);
                 Debug.Log("MapNotLoadedPanel:  numStars " + starCount + " unlocked: " + GamePersistence.current.mapsUnlocked[part - 2]);
-                if (starCount >= 40)
+                if (starCount >= GameSettings.GAME_STARS_PER_MAP_LOCK)
                 {
                     if (GamePersistence.current.mapsUnlocked[activePart - 2])
                     {

@@ -50,17 +50,17 @@ public class SuperChest : MonoBehaviour
             starParticles.gameObject.SetActive(false);
             poofParticles.gameObject.SetActive(false);
 
-            chestText.GetComponent<TextMeshPro>().SetText(numStars.ToString() + " / " + 60);
+            chestText.GetComponent<TextMeshPro>().SetText(numStars.ToString() + " / " + GameSettings.GAME_STARS_PER_SUPER_CHEST);
 
             progressPanel.SetActive(true);
             allowClicks = true;
 
-            float percentageComplete = ((float)numStars / 60f);
+            float percentageComplete = ((float)numStars / GameSettings.GAME_STARS_PER_SUPER_CHEST);
             if (percentageComplete > 1)
                 percentageComplete = 1;
             goProgressInner.GetComponent<Transform>().localScale = new Vector3(percentageComplete * 1.9f, 3.7f, 1f);
 
-            if (numStars >= 60)
+            if (numStars >= GameSettings.GAME_STARS_PER_SUPER_CHEST)
             {
                 starParticles.gameObject.SetActive(true);
             }

@@ -15,11 +15,11 @@ public class SuperChestPanel : BasicCanvasFader
     {
         lockIndex = index;
         int numStars = model.gameCore.GetStarCountInMap(index);
-        if (numStars < 60)
+        if (numStars < GameSettings.GAME_STARS_PER_SUPER_CHEST)
         {
             lockedPanel.SetActive(true);
             readyToUnlockPanel.SetActive(false);
-            textLocked.GetComponent<TextMeshProUGUI>().SetText("You need to collect " + (60 - numStars) + " more stars on this map to unlock the chest!");
+            textLocked.GetComponent<TextMeshProUGUI>().SetText("You need to collect " + (GameSettings.GAME_STARS_PER_SUPER_CHEST - numStars) + " more stars on this map to unlock the chest!");
         }
         else
         {
