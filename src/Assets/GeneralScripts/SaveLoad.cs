@@ -85,8 +85,8 @@ public static class SaveLoad
             GamePersistence.current.tutorialsShown[i] = false;
         }
 
-        GamePersistence.current.logVars = new bool[50];
-        for (int i = 0; i < 50; i++)
+        GamePersistence.current.logVars = new bool[GameSettings.logVarCount];
+        for (int i = 0; i < GameSettings.logVarCount; i++)
         {
             GamePersistence.current.logVars[i] = false;
         }
@@ -181,10 +181,10 @@ public static class SaveLoad
 
         if (GamePersistence.current.logVars != null)
         {
-            if (50 > GamePersistence.current.logVars.Length)
+            if (GameSettings.logVarCount > GamePersistence.current.logVars.Length)
             {
-                bool[] tempLogVars = new bool[50];
-                for (int i = 0; i < 50; i++)
+                bool[] tempLogVars = new bool[GameSettings.logVarCount];
+                for (int i = 0; i < GameSettings.logVarCount; i++)
                 {
                     bool isTrue;
                     if (i < GamePersistence.current.logVars.Length)
@@ -203,8 +203,8 @@ public static class SaveLoad
         }
         else
         {
-            GamePersistence.current.logVars = new bool[50];
-            for (int i = 0; i < 50; i++)
+            GamePersistence.current.logVars = new bool[GameSettings.logVarCount];
+            for (int i = 0; i < GameSettings.logVarCount; i++)
             {
                 GamePersistence.current.logVars[i] = false;
             }

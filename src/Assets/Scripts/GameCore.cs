@@ -155,10 +155,10 @@ public class GameCore : MonoBehaviour {
 
 		menuArtIndex = gameConfig.GAME_MENU_ART_INDEX;
 
-		if (!GamePersistence.current.logVars[1])
+		if (!GamePersistence.current.logVars[GameSettings.FIRSTPLAYFUNNEL_INIT_COMPLETE])
 		{
 			LogCustomEvent("FirstPlayFunnel:Init:Complete");
-			GamePersistence.current.logVars[1] = true;
+			GamePersistence.current.logVars[GameSettings.FIRSTPLAYFUNNEL_INIT_COMPLETE] = true;
 			SaveLoad.Save();
 		}
 
@@ -508,10 +508,10 @@ public class GameCore : MonoBehaviour {
 		goTitleCanvas.GetComponent<BasicCanvasFader>().FadePanel(false);
 
 		if (!GamePersistence.current.firstPlayClicked) {
-			if (!GamePersistence.current.logVars[2])
+			if (!GamePersistence.current.logVars[GameSettings.FIRSTPLAYFUNNEL_CLICKPLAY_COMPLETE])
 			{
 				LogCustomEvent("FirstPlayFunnel:ClickPlay:Complete");
-				GamePersistence.current.logVars[2] = true;
+				GamePersistence.current.logVars[GameSettings.FIRSTPLAYFUNNEL_CLICKPLAY_COMPLETE] = true;
 			}
 
 			CleanBackground();

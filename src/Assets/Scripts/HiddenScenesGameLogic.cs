@@ -203,9 +203,9 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 
 			gameCore.gameState = GameCore.GameState.Tutorial;
 
-			if (GamePersistence.current.logVars [3] == false) {
+			if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_TUTORIAL_SHOWN] == false) {
 				gameCore.LogCustomEvent ("FirstPlayFunnel:Tutorial:Complete");
-				GamePersistence.current.logVars [3] = true;
+				GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_TUTORIAL_SHOWN] = true;
 				SaveLoad.Save ();
 			}
 		}
@@ -349,9 +349,9 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 			
 		// Check if this is the first click
 		if (selectedPuzzlePiece == null) {
-			if (GamePersistence.current.logVars [6] == false) {
+			if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_FIRSTPIECE_SELECT] == false) {
 				gameCore.LogCustomEvent ("FirstPlayFunnel:FirstPieceSelect:Complete");
-				GamePersistence.current.logVars [6] = true;
+				GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_FIRSTPIECE_SELECT] = true;
 				SaveLoad.Save ();
 			}
 			// Select piece, put it in front
@@ -405,9 +405,9 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 	void CheckSwapResults () {
 		gameCore.PlaySound (SoundsScenes.FX_COIN_TICK);
 
-		if (GamePersistence.current.logVars [7] == false) {
+		if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_FIRSTPIECE_SWAP] == false) {
 			gameCore.LogCustomEvent ("FirstPlayFunnel:FirstPieceSwap:Complete");
-			GamePersistence.current.logVars [7] = true;
+			GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_FIRSTPIECE_SWAP] = true;
 			SaveLoad.Save ();
 		}
 
@@ -434,13 +434,13 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 		if (isMatch == false) {
 			matchesInARow = 0;
 			perfectGame = false;
-		} else if (GamePersistence.current.logVars [8] == false) {
+		} else if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_FIRST_PIECE_CORRECT] == false) {
 			gameCore.LogCustomEvent ("FirstPlayFunnel:FirstPieceCorrect:Complete");
-			GamePersistence.current.logVars [8] = true;
+			GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_FIRST_PIECE_CORRECT] = true;
 			SaveLoad.Save ();
-		} else if (GamePersistence.current.logVars [9] == false) {
+		} else if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_SECOND_PIECE_CORRECT] == false) {
 			gameCore.LogCustomEvent ("FirstPlayFunnel:SecondPieceCorrect:Complete");
-			GamePersistence.current.logVars [9] = true;
+			GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_SECOND_PIECE_CORRECT] = true;
 			SaveLoad.Save ();
 		}
 
@@ -595,9 +595,9 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 		goContinuePanel.SetActive (true);
 		Invoke ("FadeContinuePanelIn", 1f);
 
-		if (GamePersistence.current.logVars [15] == false) {
+		if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_LASTPOINT_COMPLETE] == false) {
 			gameCore.LogCustomEvent ("FirstPlayFunnel:LastPieceCorrect:Complete");
-			GamePersistence.current.logVars [15] = true;
+			GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_LASTPOINT_COMPLETE] = true;
 			SaveLoad.Save ();
 		}
 	}
@@ -619,9 +619,9 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 		goWinPanel.InitWinPanel ();
 		goWinPanel.FadePanel (true);
 
-		if (GamePersistence.current.logVars [16] == false) {
+		if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_CONTINUE_COMPLETE] == false) {
 			gameCore.LogCustomEvent ("FirstPlayFunnel:ContinueClick:Complete");
-			GamePersistence.current.logVars [16] = true;
+			GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_CONTINUE_COMPLETE] = true;
 			SaveLoad.Save ();
 		}
 	}
@@ -632,9 +632,9 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 		gameCore.LogLevelEnd (currentScene, score, currentMastery);
 		CleanUp ();
 
-		if (GamePersistence.current.logVars [17] == false) {
+		if (GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_BACKTOMAP_COMPLETE] == false) {
 			gameCore.LogCustomEvent ("FirstPlayFunnel:BackToMapClick:Complete");
-			GamePersistence.current.logVars [17] = true;
+			GamePersistence.current.logVars [GameSettings.FIRSTPLAYFUNNEL_BACKTOMAP_COMPLETE] = true;
 			SaveLoad.Save ();
 		}
 	}

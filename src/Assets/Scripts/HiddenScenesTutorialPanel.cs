@@ -52,10 +52,10 @@ public class HiddenScenesTutorialPanel : BasicCanvasFader
 	public void ExitTutorial()
 	{
 
-		if (!GamePersistence.current.logVars[5])
+		if (!GamePersistence.current.logVars[GameSettings.FIRSTPLAYFUNNEL_TUTORIAL_QUIT])
 		{
 			model.gameCore.LogCustomEvent("FirstPlayFunnel:TutorialFinal:Complete",0);
-			GamePersistence.current.logVars[5] = true;
+			GamePersistence.current.logVars[GameSettings.FIRSTPLAYFUNNEL_TUTORIAL_QUIT] = true;
 			SaveLoad.Save();
 		}
 		model.QuitHelp();

@@ -164,7 +164,7 @@ public class BaseGameConfig : MonoBehaviour
 
         float levelHolderSpriteWidth = prefabClassicModeLevelHolder.GetComponent<SpriteRenderer>().bounds.size.x;
         float levelHolderSpriteHeight = prefabClassicModeLevelHolder.GetComponent<SpriteRenderer>().bounds.size.y;
-        float levelHolerSpriteStartX = 3 * (levelHolderSpriteWidth + 0.005f) * -0.5f;
+        float levelHolerSpriteStartX = 3 * (levelHolderSpriteWidth + GameSettings.LEVEL_HOLDER_SPACER) * -0.5f;
         float levelHolerSpriteStartY = levelHolderSpriteHeight * -1.5f;
 
         Vector3 spritePos;
@@ -178,7 +178,7 @@ public class BaseGameConfig : MonoBehaviour
 
         for (int i = 0; i < classicLevelHolders.Length; i++)
         {
-            spritePos = new Vector3(levelHolerSpriteStartX + (numXPlaced) * (levelHolderSpriteWidth + .005f), levelHolerSpriteStartY + (-1f * numYPlaced) * (levelHolderSpriteHeight + .005f), 0);
+            spritePos = new Vector3(levelHolerSpriteStartX + (numXPlaced) * (levelHolderSpriteWidth + GameSettings.LEVEL_HOLDER_SPACER), levelHolerSpriteStartY + (-1f * numYPlaced) * (levelHolderSpriteHeight + GameSettings.LEVEL_HOLDER_SPACER), 0);
 
             GameObject go = Object.Instantiate(prefabClassicModeLevelHolder, spritePos, Quaternion.identity) as GameObject;
             go.transform.SetParent(goClassicModeLevelHolder.transform, false);
@@ -204,7 +204,7 @@ public class BaseGameConfig : MonoBehaviour
 
         float levelHolderSpriteWidth = prefabGalleryModeLevelHolder.GetComponent<SpriteRenderer>().bounds.size.x;
         float levelHolderSpriteHeight = prefabGalleryModeLevelHolder.GetComponent<SpriteRenderer>().bounds.size.y;
-        float levelHolerSpriteStartX = 3 * (levelHolderSpriteWidth + 0.005f) * -0.5f;
+        float levelHolerSpriteStartX = 3 * (levelHolderSpriteWidth + GameSettings.LEVEL_HOLDER_SPACER) * -0.5f;
         float levelHolerSpriteStartY = levelHolderSpriteHeight * -1.5f;
 
 
@@ -219,7 +219,7 @@ public class BaseGameConfig : MonoBehaviour
 
         for (int i = 0; i < galleryLevelHolders.Length; i++)
         {
-            spritePos = new Vector3(levelHolerSpriteStartX + (numXPlaced) * (levelHolderSpriteWidth + .005f), levelHolerSpriteStartY + (-1f * numYPlaced) * (levelHolderSpriteHeight + .005f), 0);
+            spritePos = new Vector3(levelHolerSpriteStartX + (numXPlaced) * (levelHolderSpriteWidth + GameSettings.LEVEL_HOLDER_SPACER), levelHolerSpriteStartY + (-1f * numYPlaced) * (levelHolderSpriteHeight + GameSettings.LEVEL_HOLDER_SPACER), 0);
 
             GameObject go = Object.Instantiate(prefabGalleryModeLevelHolder, spritePos, Quaternion.identity) as GameObject;
             go.transform.SetParent(goGalleryLevelHolder.transform, false);
