@@ -604,7 +604,7 @@ public class GameMenuModel : MonoBehaviour {
             counter += Time.deltaTime;
 
             float decreaseSpeed = 0.1f;
-            float decreaseAngle = 16;
+            float decreaseAngle = Constants.SHAKE_SHAKE_AMOUNT_ROTATION;
 
             if (objectIs2D)
             {
@@ -612,12 +612,12 @@ public class GameMenuModel : MonoBehaviour {
 
                 pos.z = defaultPos.z;
                 objTransform.position = pos;
-                objTransform.rotation = defaultRot * Quaternion.AngleAxis(Random.Range(-16f, 16f), new Vector3(0, 0, 1));
+                objTransform.rotation = defaultRot * Quaternion.AngleAxis(Random.Range(-Constants.SHAKE_SHAKE_AMOUNT_ROTATION, Constants.SHAKE_SHAKE_AMOUNT_ROTATION), new Vector3(0, 0, 1));
             }
             else
             {
                 objTransform.position = defaultPos + Random.insideUnitSphere * decreaseSpeed;
-                objTransform.rotation = defaultRot * Quaternion.AngleAxis(Random.Range(-16f, 16f), new Vector3(1, 1, 1));
+                objTransform.rotation = defaultRot * Quaternion.AngleAxis(Random.Range(-Constants.SHAKE_SHAKE_AMOUNT_ROTATION, Constants.SHAKE_SHAKE_AMOUNT_ROTATION), new Vector3(1, 1, 1));
             }            
 
             yield return null;
@@ -631,7 +631,7 @@ public class GameMenuModel : MonoBehaviour {
                     counter += Time.deltaTime;
 
                     decreaseSpeed = Mathf.Lerp(0.1f, 0f, (counter / decreasePoint));                    
-                    decreaseAngle = Mathf.Lerp(16, 0f, (counter / decreasePoint));
+                    decreaseAngle = Mathf.Lerp(Constants.SHAKE_SHAKE_AMOUNT_ROTATION, 0f, (counter / decreasePoint));
 
                     if (objectIs2D)
                     {
@@ -777,7 +777,7 @@ public class GameMenuModel : MonoBehaviour {
     void UpdateTimers()
     {
         timeSinceCurrencyUpdate += Time.deltaTime;
-        if (timeSinceCurrencyUpdate >= .01f) //time between updates 
+        if (timeSinceCurrencyUpdate >= Constants.COIN_UPDATE_FREQUENCY) //time between updates 
         {
             UpdateCoinsTimer();
             UpdateDiamondTimer();
