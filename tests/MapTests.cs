@@ -47,7 +47,6 @@ public class MapTests : GameTest
 		for (int i = 0; i < n; i++) { var l = s.levels[(map - 1) * 20 + i / 5]; l.locked = false; l.masteries[i % 5].completed = true; }
 	}
 
-	// Job 9
 	[Fact]
 	public void MapShowsLevelsCountsUpOpensALevelAndScrollsToTheNextMap()
 	{
@@ -80,7 +79,6 @@ public class MapTests : GameTest
 		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT, false), (Core.gameState, Detail.gameObject.activeSelf));
 	}
 
-	// Job 10
 	[Fact]
 	public void LevelDetailUnlocksByCoinsSavesToGalleryAndSendsToTheShopForDiamonds()
 	{
@@ -138,7 +136,6 @@ public class MapTests : GameTest
 		Assert.Equal((1, 4, true), (Core.modelHiddenScenes.currentScene, Core.modelHiddenScenes.currentMastery, Core.goGameHolder.activeSelf));
 	}
 
-	// Job 11
 	[Fact]
 	public void DailyChestExplainsItselfThenPaysCoinsByLevelsUnlocked()
 	{
@@ -167,7 +164,6 @@ public class MapTests : GameTest
 		if (due) Assert.Equal((true, false), (chest.panelWaiting.activeSelf, chest.panelExplanation.activeSelf));
 	}
 
-	// Job 12
 	[Fact]
 	public void GateOpensWithFortyStarsOnItsMap()
 	{
@@ -181,7 +177,6 @@ public class MapTests : GameTest
 		Assert.True(Scenes.RunUntil(() => gate.lockImage.GetComponent<SpriteRenderer>().sprite == gate.lockOpened, 4));
 	}
 
-	// Job 13
 	[Fact]
 	public void SuperChestOpensWithSixtyStarsForCoinsAndDiamonds()
 	{
@@ -222,7 +217,6 @@ public class MapTests : GameTest
 		Assert.Equal(GameSettings.GAME_STATE_LEVEL_SELECT, Core.gameState);
 	}
 
-	// Job 14
 	[Fact]
 	public void MapArtDownloadsIntoTheCacheServesTheNextStartAndIsPurged()
 	{
@@ -284,7 +278,6 @@ public class MapTests : GameTest
 		Assert.True(Detail.gameObject.activeSelf);
 	}
 
-	// Job 15
 	[Fact]
 	public void MapPauseSetsVolumesMessagesShowLikeOpensFacebookAndBackGoesToTitle()
 	{

@@ -1,4 +1,4 @@
-// Jobs 1-8 (playing a level) and the rules they rest on, played through the player's commands.
+// Playing a level and the rules it rests on, played through the player's commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,7 +220,7 @@ public class PlayTests : GameTest
 		Assert.Equal((GameSettings.GAME_STATE_LEVEL_SELECT, false), (Core.gameState, Core.modelMenu.goMessagePanel.gameObject.activeSelf));
 	}
 
-	// ---- the rules the jobs rest on ----
+	// ---- the rules the level rests on ----
 
 	[Fact]
 	public void AnOlderSaveIsWidenedOnLoad()
