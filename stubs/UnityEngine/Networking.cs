@@ -102,10 +102,13 @@ namespace UnityEngine.Networking {
 		static readonly List<(UnityWebRequest, AsyncOperation)> running = new List<(UnityWebRequest, AsyncOperation)>();
 		static UnityWebRequest() {
 			Host.OnFrame += () => {
+				// requests complete in the order they were sent, so that a run is repeatable whatever the threads' timing
+				bool earlierRunning = false;
 				foreach (var (r, op) in running.ToArray()) {
 					op.progress = r.downloadProgress;
 					// as in Unity, a downloaded bundle is loaded when its request completes
-					if (r.isDone) { running.Remove((r, op)); _ = r.handler.assetBundle; op.Complete(); }
+					if (r.isDone && !earlierRunning) { running.Remove((r, op)); _ = r.handler.assetBundle; op.Complete(); }
+					else earlierRunning = true;
 				}
 			};
 			Host.OnReset += running.Clear;
@@ -135,7 +138,7 @@ namespace UnityEngine.Networking {
 		}
 
 		// A version already in the cache is served from it at once; otherwise the fetch runs in the background and the returned
-		// operation completes on the first frame after it ends (the bundle is then in the cache).
+		// operation completes on the first frame after it and the requests sent before it end (the bundle is then in the cache).
 		public AsyncOperation Send() {
 			var op = new AsyncOperation();
 			string cached = Caching.PathFor(url, hash);
