@@ -197,12 +197,12 @@ public class PlayTests : GameTest
 		FirstPlay();
 		Shuffle();
 		SolveAll();
-		Assert.True(Game.goCongratsPanel.activeSelf);
-		Run("wait 2.1");
-		Assert.True(Game.firework1.isPlaying && Game.firework4.isPlaying);
-		Assert.True(Game.goContinuePanel.activeSelf);
+		Assert.True(Game.goCongratsPanel.activeSelf && Game.goContinuePanel.activeSelf);
 		int score = Game.score;
-		Run("press HiddenScenesGameLogic.ContinueWin", "wait 5");
+		Run("wait 0.5", "press HiddenScenesGameLogic.ContinueWin", "wait 1.6");   // continue taken before its panel has faded in
+		Assert.True(Game.firework1.isPlaying && Game.firework4.isPlaying);
+		Run("wait 5");
+		Assert.False(Game.goContinuePanel.activeSelf);
 		var w = Game.goWinPanel;
 		Assert.Equal("You have completed the\n level on mastery rank 1!", Text(w.goSubtitle));
 		Assert.Equal(new[] { score.ToString("n0"), "1000", "3000", "1x", (score + 4000).ToString("n0") },

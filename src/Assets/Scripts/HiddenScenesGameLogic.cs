@@ -615,6 +615,7 @@ public class HiddenScenesGameLogic : MonoBehaviour {
 	}
 
 	public void ContinueWin () {
+		CancelInvoke ("FadeContinuePanelIn");
 		goContinuePanel.GetComponent<BasicCanvasFader> ().FadePanel (false);
 		goWinPanel.InitWinPanel ();
 		goWinPanel.FadePanel (true);
