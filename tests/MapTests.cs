@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Assets.SimpleAndroidNotifications;
 using TMPro;
 using UnityEngine;
@@ -239,6 +240,14 @@ public class MapTests : GameTest
 		Run("press TitleModel.ClickPlay", "press GameMenuModel.DebugThing 6");
 		Assert.False(Directory.Exists(Cache) && Directory.EnumerateFiles(Cache).Any());
 		Assert.Equal((2, 0, "Sprites/Default", "Unlit/GreyScale"), (Core.bundleState[0], Core.bundleState[1], Shader(LevelMap(1)), Shader(LevelMap(2))));
+
+		// a purge once both downloads have written their files, before their requests complete: the map still loads
+		Run(Down, Down, "press MapNotLoadedPanel.ClickLoadLevel");
+		Assert.True(SpinWait.SpinUntil(() => Directory.GetFiles(Cache).Count(f => !f.EndsWith(".part")) == 2, 10000));
+		Run("press GameMenuModel.DebugThing 6");
+		Assert.True(Fetched(() => Core.bundleState[1] == 2));
+		Assert.Equal("Sprites/Default", Shader(LevelMap(2)));
+		Assert.DoesNotContain("Unable to open", Log.ToString());
 	}
 
 	[Fact]

@@ -75,12 +75,12 @@ namespace UnityEngine {
 		internal static string Folder => Path.Combine(Application.persistentDataPath, "AssetBundleCache");
 		internal static string PathFor(string url, Hash128 hash) => Path.Combine(Folder, Uri.EscapeDataString(url) + "@" + hash);
 		public static bool IsVersionCached(string url, Hash128 hash) => File.Exists(PathFor(url, hash));
-		// Like Unity, a cached bundle still loaded is kept, and the answer is then false.
+		// Like Unity, a cached bundle still loaded, or a download still in flight, is kept, and the answer is then false.
 		public static bool ClearCache() {
 			bool all = true;
 			if (Directory.Exists(Folder))
 				foreach (var file in Directory.GetFiles(Folder)) {
-					if (AssetBundle.IsLoaded(file)) all = false;
+					if (AssetBundle.IsLoaded(file) || Networking.UnityWebRequest.InFlight(file)) all = false;
 					else File.Delete(file);
 				}
 			return all;
@@ -113,6 +113,8 @@ namespace UnityEngine.Networking {
 			};
 			Host.OnReset += running.Clear;
 		}
+		// The file (or part file) that a request not yet completed writes into the cache: its bundle loads when the request completes.
+		internal static bool InFlight(string file) => running.Any(r => Path.GetFullPath(file).StartsWith(Path.GetFullPath(Caching.PathFor(r.Item1.url, r.Item1.hash))));
 
 		readonly Hash128 hash;
 		readonly DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle();
